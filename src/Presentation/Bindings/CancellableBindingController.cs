@@ -1,0 +1,48 @@
+using System.Threading;
+using Android.Views;
+
+namespace SolmeTix.Presentation.Bindings
+{
+    /// <summary>
+    /// Adds a single cancellation token per binding; starting new work or unbinding cancels the
+    /// previous work.
+    /// </summary>
+    public abstract class CancellableBindingController<TView, TFrame> : BindingController<TView, TFrame>
+        where TView : View
+        where TFrame : class, IFrame
+    {
+        private CancellationTokenSource _cancellationTokenSource;
+
+        protected override void Bind()
+        {
+        }
+
+        protected override void Unbind()
+        {
+            // The base unbind runs before cancellation, so a completion arriving in between can
+            // still see the view.
+            base.Unbind();
+
+            _cancellationTokenSource?.Cancel();
+            _cancellationTokenSource = null;
+        }
+
+        /// <summary>
+        /// Each call cancels the previous token, so only the most recent operation stays live.
+        /// </summary>
+        protected CancellationToken RecreateToken()
+        {
+            var oldToken = _cancellationTokenSource;
+
+            if (oldToken != null)
+                oldToken.Cancel();
+
+            _cancellationTokenSource = new CancellationTokenSource();
+
+            return _cancellationTokenSource.Token;
+        }
+    }
+
+
+
+}

@@ -1,0 +1,26 @@
+using Android.Webkit;
+
+namespace SolmeTix
+{
+    public class WebViewWithTextFrameBinder : BindingController<WebView, ITextFrame>
+    {
+        protected override void Bind()
+        {
+			SubscribeOnPropertyChanged(Frame, "Text", OnTextChanged);
+			// Loads the current Text; later changes arrive through the subscription.
+			OnTextChanged();
+        }
+
+		private void OnTextChanged()
+		{
+			// Cleared Text leaves the last loaded page showing.
+			if (Frame.Text.IsNullOrEmpty())
+				return;
+
+			CookieManager.Instance.SetAcceptCookie(true);
+			CookieManager.Instance.SetAcceptThirdPartyCookies(View, true);
+			var dataToDisplay = Frame.Text;
+			View.LoadDataWithBaseURL ("", dataToDisplay, "text/html", "UTF-8", null);
+		}
+    }
+}

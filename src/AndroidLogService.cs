@@ -18,7 +18,7 @@ public class AndroidLogService : ILogService
     public void Message(string message)
     {
         // This overload always logs at verbose priority.
-        Log.Verbose(_appName, message);
+        Android.Util.Log.Verbose(_appName, message);
     }
 
     public void Message(string message, LogMessageType messageType)
@@ -26,54 +26,54 @@ public class AndroidLogService : ILogService
         switch (messageType)
         {
             case LogMessageType.Verbose:
-                Log.WriteLine(LogPriority.Verbose, _appName, message);
+                Android.Util.Log.WriteLine(LogPriority.Verbose, _appName, message);
                 break;
             case LogMessageType.Debug:
-                Log.WriteLine(LogPriority.Debug, _appName, message);
+                Android.Util.Log.WriteLine(LogPriority.Debug, _appName, message);
                 break;
             case LogMessageType.Info:
-                Log.WriteLine(LogPriority.Info, _appName, message);
+                Android.Util.Log.WriteLine(LogPriority.Info, _appName, message);
                 break;
             case LogMessageType.Warn:
-                Log.WriteLine(LogPriority.Warn, _appName, message);
+                Android.Util.Log.WriteLine(LogPriority.Warn, _appName, message);
                 break;
             case LogMessageType.Error:
-                Log.WriteLine(LogPriority.Error, _appName, message);
+                Android.Util.Log.WriteLine(LogPriority.Error, _appName, message);
                 break;
             case LogMessageType.Assert:
-                Log.WriteLine(LogPriority.Assert, _appName, message);
+                Android.Util.Log.WriteLine(LogPriority.Assert, _appName, message);
                 break;
             default:
                 // An unknown type is reported at assert priority and the message itself is
                 // dropped.
-                Log.WriteLine(LogPriority.Assert, _appName, "Unexpected message type");
+                Android.Util.Log.WriteLine(LogPriority.Assert, _appName, "Unexpected message type");
                 break;
         }
     }
 
     public void Debug(string message)
     {
-        Log.WriteLine(LogPriority.Debug, _appName, message);
+        Android.Util.Log.WriteLine(LogPriority.Debug, _appName, message);
     }
 
     public void Info(string message)
     {
-        Log.WriteLine(LogPriority.Info, _appName, message);
+        Android.Util.Log.WriteLine(LogPriority.Info, _appName, message);
     }
 
     public void Warn(string message)
     {
-        Log.WriteLine(LogPriority.Warn, _appName, message);
+        Android.Util.Log.WriteLine(LogPriority.Warn, _appName, message);
     }
 
     public void Error(string message)
     {
-        Log.WriteLine(LogPriority.Error, _appName, message);
+        Android.Util.Log.WriteLine(LogPriority.Error, _appName, message);
     }
 
     public void Assert(string message)
     {
-        Log.WriteLine(LogPriority.Assert, _appName, message);
+        Android.Util.Log.WriteLine(LogPriority.Assert, _appName, message);
     }
 }
 }

@@ -374,16 +374,16 @@ namespace SolmeTix
         }
 
         /// <summary>
-        /// Example for a section with indexes [3, 5, 9]: 3 is Top, 5 is Mid and 9 is Bottom. A
+        /// Example for a section with indexes [3, 5, 9]: 3 is First, 5 is Middle and 9 is Last. A
         /// section with one item gives Single. Nodes without a section, and headers or footers of
-        /// larger sections, give Mid.
+        /// larger sections, give Middle.
         /// </summary>
         private ItemPositionEnum GetItemPositionStyle(ItemNode itemNode)
         {
             var section = itemNode.Section;
             if (section == null || section.ItemIndexes == null || itemNode == null)
             {
-                return ItemPositionEnum.Mid;
+                return ItemPositionEnum.Middle;
             }
             if(section.ItemIndexes?.Count == 1)
             {
@@ -391,13 +391,13 @@ namespace SolmeTix
             }
             if(section.ItemIndexes?.FirstOrDefault() == itemNode.SourceIndex)
             {
-                return ItemPositionEnum.Top;
+                return ItemPositionEnum.First;
             }
             if(section.ItemIndexes?.LastOrDefault() == itemNode.SourceIndex)
             {
-                return ItemPositionEnum.Bottom;
+                return ItemPositionEnum.Last;
             }
-            return ItemPositionEnum.Mid;
+            return ItemPositionEnum.Middle;
         }
 
         /// <summary>

@@ -344,17 +344,17 @@ namespace SolmeTix
 
 
 		/// <summary>
-		/// Picks the cell shape from where the item falls in its section: one item is InAloneCell,
-		/// the first is InTopCell, the last is InBottomCell, the rest Default.
+		/// Picks the cell shape from where the item falls in its section: one item is Single,
+		/// the first is First, the last is Last, the rest Middle.
 		/// </summary>
 		ItemPositionEnum GetItemPositionStyle(ItemNode itemNode)
 		{
 			var section = itemNode.Section;
-			if (section == null) return ItemPositionEnum.Default; //Header or Footer
-			if (section.ItemIndexes.Count == 1) return ItemPositionEnum.InAloneCell;
-			if (section.ItemIndexes[0] == itemNode.SourceIndex) return ItemPositionEnum.InTopCell;
-			if (section.ItemIndexes[section.ItemIndexes.Count - 1] == itemNode.SourceIndex) return ItemPositionEnum.InBottomCell;
-			return ItemPositionEnum.Default;
+			if (section == null) return ItemPositionEnum.Middle; //Header or Footer
+			if (section.ItemIndexes.Count == 1) return ItemPositionEnum.Single;
+			if (section.ItemIndexes[0] == itemNode.SourceIndex) return ItemPositionEnum.First;
+			if (section.ItemIndexes[section.ItemIndexes.Count - 1] == itemNode.SourceIndex) return ItemPositionEnum.Last;
+			return ItemPositionEnum.Middle;
 		}
 
 
@@ -397,7 +397,7 @@ namespace SolmeTix
 			if (!_itemNodes[position].IsRealItem) return false;
 			var frame = _itemNodes[position].Item as IFrame;
 			if (frame == null) return true;
-			return frame.IsEnabled(FrameState.Normal);
+			return frame.IsEnabled(FrameState.Main);
 		}
 
 		public override bool AreAllItemsEnabled() { return false; }

@@ -210,13 +210,13 @@ namespace SolmeTix
                 return ItemPositionEnum.Middle;
 
             if (section?.ItemIndexes?.Count == 1)
-                return ItemPositionEnum.Both;
+                return ItemPositionEnum.Single;
 
             if (section?.ItemIndexes.FirstOrDefault() == itemNode.SourceIndex)
-                return ItemPositionEnum.Start;
+                return ItemPositionEnum.First;
 
             if (section?.ItemIndexes.LastOrDefault() == itemNode.SourceIndex)
-                return ItemPositionEnum.End;
+                return ItemPositionEnum.Last;
 
             return ItemPositionEnum.Middle;
         }

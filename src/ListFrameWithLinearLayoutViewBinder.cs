@@ -90,7 +90,7 @@ public class ListFrameWithLinearLayoutViewBinder: BindingController<LinearLayout
         }
 
         var i = 0;
-        // The count is taken up front so each cell gets its First, Middle, Last or All position.
+        // The count is taken up front so each cell gets its First, Middle, Last or Single position.
         var count = source.Cast<object>().Count();
         foreach (var item in source)
         {
@@ -187,10 +187,10 @@ public class ListFrameWithLinearLayoutViewBinder: BindingController<LinearLayout
 
     private ItemPositionEnum ResolvePosition(int position, int count)
     {
-        // A lone item is All. With 3 items, positions 0, 1 and 2 give First, Middle and Last.
+        // A lone item is Single. With 3 items, positions 0, 1 and 2 give First, Middle and Last.
         if (count == 1)
         {
-            return ItemPositionEnum.All;
+            return ItemPositionEnum.Single;
         }
 
         if (position == 0)

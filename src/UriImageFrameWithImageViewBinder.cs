@@ -36,7 +36,7 @@ namespace SolmeTix
             }
             // SetImageURI loads synchronously on the calling thread, so a slow source blocks the
             // UI until it returns.
-            View.SetImageURI(Uri.Parse(Frame.Uri));
+            View.SetImageURI(Android.Net.Uri.Parse(Frame.Uri));
         }
     }
 

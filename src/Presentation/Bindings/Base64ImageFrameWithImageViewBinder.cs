@@ -1,8 +1,6 @@
 using Android.Graphics;
-using System.Abstractions;
-using static System.DelegateExtentionMethods;
 
-namespace SolmeTix.Presentation.Bindings
+namespace SolmeTix
 {
     /// <summary>
     /// Shows the frame's base64 Source as a bitmap and redraws it whenever Source changes.

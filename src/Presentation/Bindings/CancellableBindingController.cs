@@ -1,7 +1,7 @@
 using System.Threading;
 using Android.Views;
 
-namespace SolmeTix.Presentation.Bindings
+namespace SolmeTix
 {
     /// <summary>
     /// Adds a single cancellation token per binding; starting new work or unbinding cancels the

@@ -1,6 +1,6 @@
 using Android.Widget;
 
-namespace SolmeTix.Presentation.Bindings
+namespace SolmeTix
 {
     /// <summary>
     /// Switch-to-frame binding; the frame's Checked is read once at bind and later frame changes

@@ -1,7 +1,6 @@
 using Android.Widget;
-using SolmeTix.Presentation.Frames;
 
-namespace SolmeTix.Presentation.Bindings
+namespace SolmeTix
 {
     public class CheckBoxWithCheckBoxFrameBinder : BindingController<CheckBox, ICheckBoxFrame>
     {

@@ -1,7 +1,7 @@
 using System;
 using Android.Views;
 
-namespace SolmeTix.Presentation.Bindings
+namespace SolmeTix
 {
     /// <summary>
     /// Binds a menu item's visibility, enabled state and click to a command frame.

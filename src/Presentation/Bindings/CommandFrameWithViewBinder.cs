@@ -2,7 +2,7 @@ using Android.Views;
 using Android.Widget;
 using IMenu = Android.Views.IMenu;
 
-namespace SolmeTix.Presentation.Bindings
+namespace SolmeTix
 {
     /// <summary>
     /// Click-to-command binding, skipped for list cells whose items are bound by the list binder.

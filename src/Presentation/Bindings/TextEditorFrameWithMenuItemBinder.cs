@@ -12,6 +12,7 @@ using Android.Content;
 using Android.Annotation;
 using Math = System.Math;
 using TextView = Android.Widget.TextView;
+using SearchView = AndroidX.AppCompat.Widget.SearchView;
 
 namespace SolmeTix.Presentation.Bindings
 {

@@ -1,6 +1,7 @@
 // Stand-in for the Android platform (Mono.Android): a real message loop. Each Looper owns one
 // thread's queue (ordered by due time, then by posting order); Loop() runs it on that thread until
-// Quit()/QuitSafely(). As on Android, an exception thrown by a posted action leaves Loop().
+// Quit()/QuitSafely(). As on Android, an exception thrown by a posted action leaves Loop(), and
+// awaits on the main thread resume there.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -54,6 +55,8 @@ namespace Android.OS
                     throw new Java.Lang.IllegalStateException("The main Looper has already been prepared.");
                 s_mainLooper = t_looper;
             }
+            // As on Android, awaits on the main thread resume on the main thread.
+            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(s_mainLooper));
         }
 
         public static Looper MyLooper() => t_looper;
@@ -72,6 +75,20 @@ namespace Android.OS
 
         /// <summary>Stops the loop once the messages already due have run; later ones are dropped.</summary>
         public void QuitSafely() => Queue.Quit(true);
+    }
+
+    sealed class LooperSynchronizationContext : SynchronizationContext
+    {
+        readonly Looper _looper;
+
+        public LooperSynchronizationContext(Looper looper)
+        {
+            _looper = looper;
+        }
+
+        public override void Post(SendOrPostCallback d, object state) => _looper.Queue.Enqueue(() => d(state), MessageQueue.UptimeMillis);
+
+        public override SynchronizationContext CreateCopy() => this;
     }
 
     internal sealed class MessageQueue

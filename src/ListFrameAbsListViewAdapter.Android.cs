@@ -643,6 +643,7 @@ namespace SolmeTix
                 // The table header is added before the reversal and the footers after it, so under
                 // StackFromBottom the table header ends up last.
                 newItemNodes.Reverse();
+                _realToVirtualIndexesMap.Keys.ToList().ForEach(key => _realToVirtualIndexesMap[key] = newItemNodes.Count - 1 - _realToVirtualIndexesMap[key]);
             }
             var virtualScrollable = frame.AsVirtuallyScrollable();
             if (virtualScrollable == null || !virtualScrollable.Enabled)
@@ -673,6 +674,7 @@ namespace SolmeTix
             if(_listView.StackFromBottom)
             {
                 newItemNodes.Insert(0, virtualFooterNode);
+                _realToVirtualIndexesMap.Keys.ToList().ForEach(key => _realToVirtualIndexesMap[key]++);
             }
             else
             {

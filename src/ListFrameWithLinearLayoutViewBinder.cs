@@ -119,10 +119,11 @@ public class ListFrameWithLinearLayoutViewBinder: BindingController<LinearLayout
 
     private void GetAndBindCell(object item, int i, int count)
     {
-        var type = Frame.GetItemType(item);
+        // A null type is the default cell, named as the list adapters name it.
+        var type = Frame.GetItemType(item) ?? "default_cell";
         var cell = GetOrCreateCell(type);
         cell.View.BindFrame(item);
-        _bindedCells.Add(cell);
+        _bindedCells.Insert(i, cell);
         _adapter.BindCellView(new()
         {
             Category = "",
@@ -209,6 +210,11 @@ public class ListFrameWithLinearLayoutViewBinder: BindingController<LinearLayout
     protected override void Unbind()
     {
         ClearAllCells();
+        if (_lastDataSource is not null)
+        {
+            _lastDataSource.CollectionChanged -= OnCollectionChanged;
+            _lastDataSource = null;
+        }
         base.Unbind();
     }
 

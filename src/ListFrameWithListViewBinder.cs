@@ -375,9 +375,12 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
 
         var first = View.FirstVisiblePosition;
         var last = View.LastVisiblePosition;
-        // Each visible view position is mapped back to a source item through the adapter.
+        // Each visible view position is mapped back to a source item through the adapter; header
+        // and footer rows map to -1 and give no item.
         return Enumerable.Range(first, last - first + 1)
-            .Select(x => castedSource.ElementAt(adapter.ConvertVirtualToRealIndex(x)))
+            .Select(adapter.ConvertVirtualToRealIndex)
+            .Where(index => index >= 0)
+            .Select(index => castedSource[index])
             .ToArray();
     }
 

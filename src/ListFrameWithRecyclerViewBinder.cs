@@ -251,8 +251,8 @@ namespace SolmeTix
             var visibleMax = llm.FindLastVisibleItemPosition();
 
             // Both ends are inclusive: first 3, last 6 gives Range(3, 4), adapter positions 3 to
-            // 6, each mapped back to a data index.
-            return Enumerable.Range(visibleMin, visibleMax - visibleMin + 1).Select(x => source.ElementAt(adapter.ConvertVirtualToRealIndex(x))).ToArray();
+            // 6, each mapped back to a data index; header and footer rows map to -1 and give no item.
+            return Enumerable.Range(visibleMin, visibleMax - visibleMin + 1).Select(adapter.ConvertVirtualToRealIndex).Where(x => x >= 0).Select(x => source.ElementAt(x)).ToArray();
         }
 
         void IScrollManager.ScrollToOffsetAnimated(int offset, float duration)

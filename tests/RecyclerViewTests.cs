@@ -1,0 +1,100 @@
+using System.Collections.ObjectModel;
+using Android.Widget;
+using AndroidX.AppCompat.App;
+using AndroidX.RecyclerView.Widget;
+
+namespace SolmeTix.Tests;
+
+public class RecyclerViewTests
+{
+    readonly AppCompatActivity _activity = new();
+
+    public RecyclerViewTests() => Lists.Start();
+
+    RecyclerView NewRecycler()
+    {
+        var view = new RecyclerView(_activity);
+        view.SetLayoutManager(new LinearLayoutManager(_activity));
+        return view;
+    }
+
+    [Fact]
+    public void RecyclerViewShowsSectionsAndReportsClicksAndLongClicksOfItems()
+    {
+        MainLoop.Run(() =>
+        {
+            var frame = Lists.Sectioned("a1", "a2", "b1");
+            var clicked = new List<string>();
+            frame.ItemClicked += clicked.Add;
+            frame.ItemLongClicked += x => clicked.Add("long " + x);
+            var view = NewRecycler();
+            view.BindFrame(frame);
+            Assert.Equal(new[] { "header:a", "a1", "a2", "footer:a", "header:b", "b1", "footer:b" }, Lists.Rows(view));
+            view.GetChildAt(5).PerformClick();
+            Assert.True(view.GetChildAt(2).PerformLongClick());
+            view.GetChildAt(4).PerformClick();
+            Assert.False(view.GetChildAt(4).PerformLongClick());
+            Assert.Equal(new[] { "b1", "long a2" }, clicked);
+        });
+    }
+
+    [Fact]
+    public void ScrollManagerMapsItemsToRowsPastHeaders()
+    {
+        MainLoop.Run(() =>
+        {
+            var frame = Lists.Sectioned("a1", "a2", "b1");
+            var view = NewRecycler();
+            view.BindFrame(frame);
+            var scroll = frame.As<IScrollManager>();
+            Assert.True(scroll.IsItemVisible("b1"));
+            Assert.False(scroll.IsItemVisible("z"));
+            Assert.Equal(new object[] { "a1", "a2", "b1" }, scroll.GetVisibleItems());
+        });
+    }
+
+    [Fact]
+    public void VirtualFooterWhileEnabledRequestsOnePageAtATimeAndShowsItsRows()
+    {
+        var items = new List<string> { "a" };
+        var pages = new List<TaskCompletionSource<bool>>();
+        var paging = new VirtuallyScrollableFrame(() =>
+        {
+            pages.Add(new TaskCompletionSource<bool>());
+            return pages[^1].Task;
+        });
+        var view = MainLoop.Run(() =>
+        {
+            var frame = new ListFrame<string>(items);
+            frame.ExtendBy(paging);
+            var view = NewRecycler();
+            view.BindFrame(frame);
+            Assert.Equal(new[] { "a" }, Lists.Rows(view));
+            paging.Enabled = true;
+            Assert.Equal(new[] { "a", "virtualfooter:" }, Lists.Rows(view));
+            view.GetAdapter().NotifyDataSetChanged();
+            Assert.Single(pages);
+            items.Add("b");
+            pages[0].SetResult(true);
+            return view;
+        });
+        MainLoop.WaitFor(() => Lists.Rows(view).SequenceEqual(new[] { "a", "b", "virtualfooter:" }));
+    }
+
+    [Fact]
+    public void CollectionChangesReachTheRowsAndReusedCellsFollowTheirNewItemOnly()
+    {
+        var items = new ObservableCollection<TextFrame> { new("a"), new("b") };
+        var first = items[0];
+        MainLoop.Run(() =>
+        {
+            var frame = new ListFrame<TextFrame>(items).WithAdapter(setup => setup.CreateCellViewFunc = _ => new TextView(_activity));
+            var view = NewRecycler();
+            view.BindFrame(frame);
+            items.RemoveAt(0);
+            items.Add(new TextFrame("c"));
+            first.Text = "changed";
+            Assert.Equal(new[] { "b", "c" }, Lists.Rows(view));
+        });
+    }
+}

@@ -233,7 +233,7 @@ namespace SolmeTix
             if (e.HasFocus == true || string.IsNullOrEmpty(Frame.Text) == false)
             {
                 string text = View.Text ?? string.Empty;
-                selectionStart = Math.Min(selectionEnd, text.Length);
+                selectionStart = Math.Min(selectionStart, text.Length);
                 selectionEnd = Math.Min(selectionEnd, text.Length);
 
                 if (View.SelectionStart != selectionStart || View.SelectionStart != selectionEnd)

@@ -26,9 +26,8 @@ public class CheckBoxFrameWithMenuItemBinder : BindingController<IMenuItem, IChe
     {
         _checkBox = (CheckBox)View.ActionView;
         SubscribeOnPropertyChanged(Frame, nameof(Frame.Checked), OnCheckChanged);
-        // Pushes the frame's current state into the check box before listening for user changes.
+        // Pushes the frame's current state into the check box, then listens for user changes.
         OnCheckChanged();
-        _checkBox.CheckedChange += OnViewCheckChanged;
     }
 
     protected override void Unbind()

@@ -245,6 +245,12 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
         UpdateView();
     }
 
+    protected override void Unbind()
+    {
+        Frame.PropertyChanged -= OnPropertyChanged;
+        base.Unbind();
+    }
+
     private void UpdateView()
     {
         if (Frame.Content != null)

@@ -60,10 +60,11 @@ namespace Android.Graphics
 
         void Fill(float left, float top, float right, float bottom, Color color)
         {
-            var x0 = Math.Max(0, (int)Math.Round(left + _dx));
-            var y0 = Math.Max(0, (int)Math.Round(top + _dy));
-            var x1 = Math.Min(_bitmap.Width, (int)Math.Round(right + _dx));
-            var y1 = Math.Min(_bitmap.Height, (int)Math.Round(bottom + _dy));
+            // Halves round up, as Skia rounds (a one-pixel line at x covers pixel x).
+            var x0 = Math.Max(0, (int)Math.Floor(left + _dx + 0.5f));
+            var y0 = Math.Max(0, (int)Math.Floor(top + _dy + 0.5f));
+            var x1 = Math.Min(_bitmap.Width, (int)Math.Floor(right + _dx + 0.5f));
+            var y1 = Math.Min(_bitmap.Height, (int)Math.Floor(bottom + _dy + 0.5f));
             var argb = color.ToArgb();
             for (var y = y0; y < y1; y++)
                 for (var x = x0; x < x1; x++)

@@ -96,7 +96,6 @@ namespace Android.Graphics
 
         public byte A => (byte)(_argb >> 24);
         public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
         public byte B => (byte)_argb;
 
         public static Color Argb(int alpha, int red, int green, int blue) => new((byte)red, (byte)green, (byte)blue, (byte)alpha);

@@ -1,8 +1,8 @@
 // Stand-in for the Android platform (Mono.Android): views keep their state and raise the events
 // binders listen to. PerformClick()/PerformLongClick() are what a user's tap does; RequestFocus()
 // and ClearFocus() move the one focus of a view tree and raise FocusChange; DispatchTouchEvent()
-// delivers a user's touch. Sizes follow a simple model: Layout(l, t, r, b) places a view, Measure()
-// records the measure spec sizes; nothing is placed automatically.
+// delivers a user's touch. Sizes follow a simple model: Layout(l, t, r, b) places a view (its
+// measured height is its height); nothing is placed automatically.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -81,19 +81,7 @@ namespace Android.Views
         public int Bottom { get; private set; }
         public int Width => Right - Left;
         public int Height => Bottom - Top;
-        public int MeasuredWidth { get; private set; }
-        public int MeasuredHeight { get; private set; }
-
-        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
-
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-            => SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
-
-        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
-        {
-            MeasuredWidth = measuredWidth;
-            MeasuredHeight = measuredHeight;
-        }
+        public int MeasuredHeight => Height;
 
         /// <summary>Places the view at these coordinates of its parent.</summary>
         public void Layout(int l, int t, int r, int b)
@@ -131,15 +119,6 @@ namespace Android.Views
 
         public void PostInvalidate()
         {
-        }
-
-        public static class MeasureSpec
-        {
-            const int ModeMask = 0x3 << 30;
-
-            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
-
-            public static int GetSize(int measureSpec) => measureSpec & ~ModeMask;
         }
 
         #endregion
@@ -326,12 +305,5 @@ namespace Android.Views
         }
 
         #endregion
-    }
-
-    public enum MeasureSpecMode
-    {
-        Unspecified = 0,
-        Exactly = 0x40000000,
-        AtMost = int.MinValue,
     }
 }

@@ -11,7 +11,6 @@ namespace Android.Widget
 {
     public class ImageView : View
     {
-        ScaleType _scaleType = ScaleType.FitCenter;
         Android.Net.Uri _uri;
 
         public ImageView(Context context) : base(context)
@@ -23,10 +22,6 @@ namespace Android.Widget
         public int MaxWidth { get; set; } = int.MaxValue;
 
         public int MaxHeight { get; set; } = int.MaxValue;
-
-        public ScaleType GetScaleType() => _scaleType;
-
-        public void SetScaleType(ScaleType scaleType) => _scaleType = scaleType ?? throw new NullReferenceException();
 
         public void SetImageBitmap(Bitmap bm)
         {
@@ -60,21 +55,6 @@ namespace Android.Widget
             {
                 return null;
             }
-        }
-
-        public sealed class ScaleType : Java.Lang.Object
-        {
-            readonly string _name;
-
-            ScaleType(string name)
-            {
-                _name = name;
-            }
-
-            public static ScaleType CenterCrop { get; } = new("CENTER_CROP");
-            public static ScaleType FitCenter { get; } = new("FIT_CENTER");
-
-            public override string ToString() => _name;
         }
     }
 }

@@ -179,7 +179,6 @@ namespace AndroidX.RecyclerView.Widget
             /// <summary>The holder's position in the adapter, or NoPosition when it is not laid out.</summary>
             public int AdapterPosition => Position;
 
-            public int LayoutPosition => Position;
 
             public int ItemViewType { get; internal set; }
         }

@@ -73,6 +73,20 @@ public class BindingTests
         });
     }
 
+    [Fact]
+    public void UnbindingDetachesTheBindersSubscriptions()
+    {
+        MainLoop.Run(() =>
+        {
+            var toolbar = new AndroidX.AppCompat.Widget.Toolbar(new AppCompatActivity());
+            var frame = new TextFrame("Title");
+            toolbar.BindFrame(frame);
+            toolbar.UnbindFrame();
+            frame.Text = "Other";
+            Assert.Equal("Title", toolbar.Title);
+        });
+    }
+
     public class OrderFrame : Frame
     {
         public readonly List<string> Log = new();

@@ -199,9 +199,10 @@ public class ListViewTests
         var list = MainLoop.Run(() =>
         {
             var frame = new ListFrame<string>(items);
-            frame.ExtendBy(paging);
             var list = new ListView(_activity);
             list.BindFrame(frame);
+            // Added after binding: the binder follows the frame's extensions.
+            frame.ExtendBy(paging);
             Assert.Equal(new[] { "a", "b", "virtualfooter:" }, Lists.Rows(list));
             ((BaseAdapter)list.Adapter).NotifyDataSetChanged();
             Assert.Single(pages);

@@ -220,25 +220,14 @@ namespace SolmeTix
 
     public class SelectorFrame<T> : Frame, ISelectorFrame where T : class
     {
-        readonly Func<T, string> _displayText;
-        ISelectorOption[] _items;
+        readonly ISelectorOption[] _items;
         int _selectedItemIndex = -1;
 
         /// <param name="displayText">The text of a value; ToString() by default.</param>
         public SelectorFrame(IEnumerable<T> values, Func<T, string> displayText = null)
         {
-            _displayText = displayText ?? (value => value?.ToString());
-            Values = values;
-        }
-
-        public IEnumerable<T> Values
-        {
-            get => _items.Select(x => ((Option)x).Value);
-            set
-            {
-                _items = value.Select(x => (ISelectorOption)new Option(x, _displayText(x))).ToArray();
-                OnPropertyChanged(nameof(Items));
-            }
+            displayText ??= value => value?.ToString();
+            _items = values.Select(x => (ISelectorOption)new Option(x, displayText(x))).ToArray();
         }
 
         public IEnumerable<ISelectorOption> Items => _items;

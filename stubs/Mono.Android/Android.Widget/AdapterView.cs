@@ -134,12 +134,12 @@ namespace Android.Widget
         public virtual bool PerformItemClick(View view, int position, long id)
         {
             var handler = ItemClick;
-            handler?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+            handler?.Invoke(this, new ItemClickEventArgs(position));
             return handler != null;
         }
 
-        private protected void RaiseItemSelected(View view, int position, long id)
-            => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
+        private protected void RaiseItemSelected()
+            => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this));
 
         private protected sealed class Observer : DataSetObserver
         {
@@ -155,34 +155,22 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemClickEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemSelectedEventArgs(AdapterView parent)
             {
                 Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
             }
 
             public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
         }
     }
 
@@ -392,7 +380,7 @@ namespace Android.Widget
             SelectedItemPosition = position;
             LayoutSelected();
             if (position != InvalidPosition)
-                RaiseItemSelected(GetChildAt(0), position, _adapter.GetItemId(position));
+                RaiseItemSelected();
         }
 
         void LayoutSelected()

@@ -22,11 +22,9 @@ namespace Android.Text
     [Flags]
     public enum InputTypes
     {
-        Null = 0,
         ClassText = 1,
         ClassNumber = 2,
         ClassPhone = 3,
-        ClassDatetime = 4,
         TextVariationEmailAddress = 0x20,
         TextVariationPassword = 0x80,
         NumberFlagDecimal = 0x2000,
@@ -196,9 +194,7 @@ namespace Android.Text.Util
     {
         WebUrls = 1,
         EmailAddresses = 2,
-        PhoneNumbers = 4,
-        MapAddresses = 8,
-        All = 15,
+        All = WebUrls | EmailAddresses,
     }
 
     /// <summary>Finds web URLs (http://, https://, www.) and e-mail addresses in text and links them.</summary>

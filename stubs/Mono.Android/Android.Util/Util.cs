@@ -45,9 +45,6 @@ namespace Android.Util
     public enum Base64Flags
     {
         Default = 0,
-        NoPadding = 1,
-        NoWrap = 2,
-        Crlf = 4,
         UrlSafe = 8,
     }
 

@@ -362,6 +362,9 @@ namespace SolmeTix
                 }
                 return;
             }
+            // We should always call binding in adapter, to get it work when cell is reused and rebinded
+            // The row is bound first, so that rebinding it does not undo what the adapter did.
+            cell.Bind(itemNode.Item);
             _adapter.BindCellView(new CellBindingArgs
             {
                 Item = itemNode.Item,
@@ -369,8 +372,6 @@ namespace SolmeTix
                 PositionInSection = GetItemPositionStyle(itemNode),
                 Category = itemNode.Section.Category
             });
-            // We should always call binding in adapter, to get it work when cell is reused and rebinded
-            cell.Bind(itemNode.Item);
         }
 
         /// <summary>

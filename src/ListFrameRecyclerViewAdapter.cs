@@ -136,9 +136,20 @@ namespace SolmeTix
 
         public override int ItemCount => _itemNodes?.Count ?? 0;
 
+        /// <summary>
+        /// A row is Selected exactly when it shows an item whose index is in the frame's
+        /// SelectedItemsIndexes; header, footer and table rows never are.
+        /// </summary>
+        public void UpdateSelectedState(View cell, int position)
+        {
+            var node = _itemNodes[position];
+            cell.Selected = node.IsRealItem && _frame.SelectedItemsIndexes.Contains(node.SourceIndex);
+        }
+
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
             BindCell(position, holder);
+            UpdateSelectedState(holder.ItemView, position);
             if (_itemNodes[position].NodeType == ItemNodeType.VirtualFooter)
                 RequestNextPage();
         }
@@ -197,10 +208,11 @@ namespace SolmeTix
                 Category = node.Section.Category
             };
 
-            _adapter.BindCellView(cellArgs);
-
-            // Item cells are always rebound, because a recycled cell may hold another item.
+            // Item cells are always rebound, because a recycled cell may hold another item. The row
+            // is bound first, so that rebinding it does not undo what the adapter did.
             FrameBinder.Bind(cell, node.Item);
+
+            _adapter.BindCellView(cellArgs);
         }
 
         private ItemPositionEnum GetItemPositionStyle(ItemNode itemNode)

@@ -167,6 +167,12 @@ public class ListFrameWithLinearLayoutViewBinder: BindingController<LinearLayout
 
     private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
+        // A Reset (such as Clear) carries no old items, so the rows are rebuilt as for a new source.
+        if (e.Action == NotifyCollectionChangedAction.Reset)
+        {
+            OnDataSourceChanged();
+            return;
+        }
         var count = Frame.DataSource.Cast<object>().Count();
         if (e.OldItems is not null)
         {

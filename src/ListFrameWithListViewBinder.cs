@@ -303,10 +303,10 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
     void IScrollManager.ScrollToItem(int index, ScrollPosition position, bool animated)
     {
         // Only reversal is applied here, not the adapter's index conversion. With Count 10, index
-        // 3 becomes 7.
+        // 3 becomes 6.
         if (_adapter.ShouldReverseIndex)
         {
-            index = _adapter.Count - index;
+            index = _adapter.Count - 1 - index;
         }
 
         if (animated)

@@ -145,8 +145,20 @@ namespace SolmeTix
         }
 
 
+        /// <summary>
+        /// Applies the frame's SelectedItemsIndexes to the rows on screen; the adapter applies the
+        /// same rule to each row it binds later.
+        /// </summary>
         private void UpdateSelectedItemPositions()
         {
+            if (_adapter is null)
+                return;
+
+            for (var i = 0; i < View.ChildCount; i++)
+            {
+                var cell = View.GetChildAt(i);
+                _adapter.UpdateSelectedState(cell, View.GetChildViewHolder(cell).AdapterPosition);
+            }
         }
 
         /// <summary>
@@ -272,7 +284,10 @@ namespace SolmeTix
             }
         }
 
-        float IScrollManager.MaxScrollOffset => View.ComputeHorizontalScrollRange();
+        /// <summary>
+        /// The vertical offset at which IsScrolledToEnd becomes true.
+        /// </summary>
+        float IScrollManager.MaxScrollOffset => View.ComputeVerticalScrollRange() - View.ComputeVerticalScrollExtent();
 
         private void Frame_ExtentionsChanged()
         {
@@ -283,6 +298,8 @@ namespace SolmeTix
                 // Reacts to the Enabled property of the virtually scrollable extension when the
                 // frame has one.
                 SubscribeOnPropertyChanged(vsf, nameof(VirtuallyScrollableFrame.Enabled), OnVirtualScrollEnablingChanged);
+                // Applies the current Enabled value at once, so paging added after binding shows.
+                OnVirtualScrollEnablingChanged();
             }
         }
 

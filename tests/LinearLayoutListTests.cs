@@ -42,6 +42,8 @@ public class LinearLayoutListTests
             items.Insert(0, "x");
             items.Remove("x");
             Assert.Equal(new[] { "top:", "a:First", "b:Last", "bottom:" }, Lists.Rows(layout));
+            items.Clear();
+            Assert.Equal(new[] { "top:", "bottom:" }, Lists.Rows(layout));
             layout.UnbindFrame();
             items.Add("c");
             Assert.Empty(Lists.Rows(layout));

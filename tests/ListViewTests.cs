@@ -33,7 +33,6 @@ static class Lists
     {
         public string Item;
         public ItemPositionEnum Position;
-        public int Unbinds;
 
         public Cell() : base(new AppCompatActivity())
         {
@@ -43,7 +42,7 @@ static class Lists
 
         public override void Bind(string item, ItemPositionEnum position) => (Item, Position) = (item, position);
 
-        public override void Unbind() => Unbinds++;
+        public override void Unbind() => Item = null;
     }
 
     public static void Start() => MainLoop.Run(() => Bootstrapper.Run(new AppModule()));
@@ -106,6 +105,9 @@ public class ListViewTests
             {
                 "top:", "h:a", "a1:First", "a2:Middle", "a3:Last", "a", "h:b", "b1:Single", "b", "x:First", "y:Last", "bottom:",
             }, Lists.Rows(grid));
+            // A reused row keeps the item it takes after a new layout, as its cell lets go in Unbind.
+            ((BaseAdapter)grid.Adapter).NotifyDataSetChanged();
+            Assert.Equal("a1:First", Lists.Rows(grid)[2]);
         });
     }
 
@@ -180,9 +182,9 @@ public class ListViewTests
             var scroll = frame.As<IScrollManager>();
             scroll.ScrollToItem("a2", ScrollPosition.Top, false);
             Assert.Equal(5, list.SelectedItemPosition);
-            // The index form reverses as Count - index, without the header conversion.
+            // The index form reverses as Count - 1 - index, without the header conversion.
             scroll.ScrollToItem(3, ScrollPosition.Top, false);
-            Assert.Equal(5, list.SelectedItemPosition);
+            Assert.Equal(4, list.SelectedItemPosition);
         });
     }
 

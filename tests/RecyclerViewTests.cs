@@ -24,6 +24,7 @@ public class RecyclerViewTests
         MainLoop.Run(() =>
         {
             var frame = Lists.Sectioned("a1", "a2", "b1");
+            frame.SelectedItemsIndexes = new[] { 1 };
             var clicked = new List<string>();
             frame.ItemClicked += clicked.Add;
             frame.ItemLongClicked += x => clicked.Add("long " + x);
@@ -35,6 +36,8 @@ public class RecyclerViewTests
             view.GetChildAt(4).PerformClick();
             Assert.False(view.GetChildAt(4).PerformLongClick());
             Assert.Equal(new[] { "b1", "long a2" }, clicked);
+            frame.SelectedItemsIndexes = new[] { 2 };
+            Assert.Equal(new[] { 5 }, Enumerable.Range(0, view.ChildCount).Where(i => view.GetChildAt(i).Selected));
         });
     }
 
@@ -50,6 +53,8 @@ public class RecyclerViewTests
             Assert.True(scroll.IsItemVisible("b1"));
             Assert.False(scroll.IsItemVisible("z"));
             Assert.Equal(new object[] { "a1", "a2", "b1" }, scroll.GetVisibleItems());
+            view.Layout(0, 0, 100, 300);
+            Assert.Equal(0f, scroll.MaxScrollOffset);
         });
     }
 
@@ -62,15 +67,14 @@ public class RecyclerViewTests
         {
             pages.Add(new TaskCompletionSource<bool>());
             return pages[^1].Task;
-        });
+        }) { Enabled = true };
         var view = MainLoop.Run(() =>
         {
             var frame = new ListFrame<string>(items);
-            frame.ExtendBy(paging);
             var view = NewRecycler();
             view.BindFrame(frame);
-            Assert.Equal(new[] { "a" }, Lists.Rows(view));
-            paging.Enabled = true;
+            // Added after binding: its current state shows at once.
+            frame.ExtendBy(paging);
             Assert.Equal(new[] { "a", "virtualfooter:" }, Lists.Rows(view));
             view.GetAdapter().NotifyDataSetChanged();
             Assert.Single(pages);

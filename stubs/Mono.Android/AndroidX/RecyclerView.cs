@@ -77,8 +77,6 @@ namespace AndroidX.RecyclerView.Widget
 
         public int ComputeVerticalScrollExtent() => Height;
 
-        public int ComputeHorizontalScrollRange() => Width;
-
         void RecycleAll()
         {
             foreach (var holder in _attached.ToArray())

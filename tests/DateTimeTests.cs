@@ -108,15 +108,18 @@ public class DateTimeTests
         MainLoop.Run(() =>
         {
             var listener = new TimeListener();
-            var dialog = new CustomTimePickerDialog(new AppCompatActivity(), listener, 8, 30, 0, true);
+            var dialog = new CustomTimePickerDialog(new AppCompatActivity(), listener, 8, 30, 15, true);
             dialog.Show();
 
+            // The bound is told in minutes and shown in steps.
             dialog.SetMinDate(new DateTime(2024, 1, 1, 10, 15, 0));
             Assert.Equal(new[] { (10, 15) }, listener.Times);
-            Assert.Equal((10, 15), (dialog.TimePicker.Hour, dialog.TimePicker.Minute));
+            Assert.Equal((10, 1), (dialog.TimePicker.Hour, dialog.TimePicker.Minute));
 
             dialog.TimePicker.Hour = 9;
-            Assert.Equal((10, 15), (dialog.TimePicker.Hour, dialog.TimePicker.Minute));
+            Assert.Equal((10, 1), (dialog.TimePicker.Hour, dialog.TimePicker.Minute));
+            dialog.TimePicker.Minute = 3;
+            Assert.Equal((10, 3), (dialog.TimePicker.Hour, dialog.TimePicker.Minute));
             dialog.Dismiss();
         });
     }

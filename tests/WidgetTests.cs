@@ -90,6 +90,10 @@ public class WidgetTests
             Assert.Equal(100 - 24, tabs.ScrollX);
             tabs.ScrollToTab(0, 0);
             Assert.Equal(0, tabs.ScrollX);
+            // Given another pager, the strip no longer follows the first one past its own two tabs.
+            tabs.SetViewPager(new ViewPager(Application.Context) { Adapter = new Pages("D", "E") });
+            pager.CurrentItem = 2;
+            strip.Draw(new Canvas(Bitmap.CreateBitmap(300, 40, Bitmap.Config.Argb8888)));
         });
     }
 

@@ -147,22 +147,29 @@ namespace Android.Widget
             base.OnDetachedFromWindow();
         }
 
+        /// <summary>
+        /// Turns real minutes into the picker's value: a step index when an interval is set.
+        /// </summary>
+        int ToPickerMinute(int minute) => MinutesInterval == 0 ? minute : minute / MinutesInterval;
+
         void TimePicker_TimeChanged(object sender, TimePicker.TimeChangedEventArgs e)
         {
+            // The picker's step index is turned back into minutes, as OnClick does.
+            var minute = MinutesInterval == 0 ? e.Minute : e.Minute * MinutesInterval;
             _currentHour = e.HourOfDay;
-            _currentMinute = e.Minute;
+            _currentMinute = minute;
 
             // Only the hour and minute of the bounds are compared; their date part is ignored.
-            if (e.HourOfDay < _minDate.Hour || (e.HourOfDay == _minDate.Hour && e.Minute < _minDate.Minute))
+            if (e.HourOfDay < _minDate.Hour || (e.HourOfDay == _minDate.Hour && minute < _minDate.Minute))
             {
                 TimePicker.Hour = _minDate.Hour;
-                TimePicker.Minute = _minDate.Minute;
+                TimePicker.Minute = ToPickerMinute(_minDate.Minute);
             }
 
-            if (e.HourOfDay > _maxDate.Hour || (e.HourOfDay == _maxDate.Hour && e.Minute > _maxDate.Minute))
+            if (e.HourOfDay > _maxDate.Hour || (e.HourOfDay == _maxDate.Hour && minute > _maxDate.Minute))
             {
                 TimePicker.Hour = _maxDate.Hour;
-                TimePicker.Minute = _maxDate.Minute;
+                TimePicker.Minute = ToPickerMinute(_maxDate.Minute);
             }
         }
 
@@ -174,7 +181,7 @@ namespace Android.Widget
             {
                 // The listener is told before the picker check, so it hears of the clamp even
                 // before the dialog is attached.
-                mTimeSetListener.OnTimeSet(TimePicker, minDate.Hour, MinutesInterval == 0 ? minDate.Minute : minDate.Minute * MinutesInterval);
+                mTimeSetListener.OnTimeSet(TimePicker, minDate.Hour, minDate.Minute);
 
                 if (TimePicker == null)
                 {
@@ -182,7 +189,7 @@ namespace Android.Widget
                 }
 
                 TimePicker.Hour = minDate.Hour;
-                TimePicker.Minute = minDate.Minute;
+                TimePicker.Minute = ToPickerMinute(minDate.Minute);
             }
         }
 
@@ -199,7 +206,7 @@ namespace Android.Widget
 
             if (_currentHour != null && _currentMinute != null && (_currentHour > maxDate.Hour || (_currentHour == maxDate.Hour && _currentMinute > maxDate.Minute)))
             {
-                mTimeSetListener.OnTimeSet(TimePicker, maxDate.Hour, MinutesInterval == 0 ? maxDate.Minute : maxDate.Minute * MinutesInterval);
+                mTimeSetListener.OnTimeSet(TimePicker, maxDate.Hour, maxDate.Minute);
 
                 if (TimePicker == null)
                 {
@@ -207,7 +214,7 @@ namespace Android.Widget
                 }
 
                 TimePicker.Hour = maxDate.Hour;
-                TimePicker.Minute = maxDate.Minute;
+                TimePicker.Minute = ToPickerMinute(maxDate.Minute);
             }
         }
 

@@ -31,6 +31,7 @@ public class SlidingTabLayout : HorizontalScrollView
 	int _tabViewTextViewId;
 	ViewPager _viewPager;
 	ViewPager.IOnPageChangeListener _viewPagerPageChangeListener;
+	InternalViewPagerListener _internalViewPagerListener;
 	readonly SlidingTabStrip _tabStrip;
 
 	public SlidingTabLayout(Context context)
@@ -74,15 +75,17 @@ public class SlidingTabLayout : HorizontalScrollView
 		_tabViewTextViewId = textViewId;
 	}
 	/// <summary>
-	/// Replaces the tabs with one per page of the pager.
+	/// Replaces the tabs with one per page of the pager. One listener follows the pager: it leaves
+	/// the previous pager before it joins the new one.
 	/// </summary>
 	public void SetViewPager(ViewPager viewPager)
 	{
 		_tabStrip.RemoveAllViews();
+		_viewPager?.RemoveOnPageChangeListener(_internalViewPagerListener);
 		_viewPager = viewPager;
 		if (viewPager != null)
 		{
-			viewPager.AddOnPageChangeListener(new InternalViewPagerListener(this));
+			viewPager.AddOnPageChangeListener(_internalViewPagerListener ??= new InternalViewPagerListener(this));
 			PopulateTabStrip();
 		}
 	}

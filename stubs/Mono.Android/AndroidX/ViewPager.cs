@@ -71,6 +71,7 @@ namespace AndroidX.ViewPager.Widget
 
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Add(listener);
 
+        public void RemoveOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Remove(listener);
 
         public override bool OnTouchEvent(MotionEvent e)
         {

@@ -78,17 +78,7 @@ namespace Android.Widget
             }
 
             TimePicker.Hour = hourOfDay;
-
-            // An interval of 0 means plain minutes; otherwise the minute is turned into a step
-            // index.
-            if (MinutesInterval == 0)
-            {
-                TimePicker.Minute = minuteOfHour;
-            }
-            else
-            {
-                TimePicker.Minute = minuteOfHour / MinutesInterval;
-            }
+            TimePicker.Minute = ToPickerMinute(minuteOfHour);
         }
 
         public override void OnClick(IDialogInterface dialog, int which)
@@ -101,9 +91,7 @@ namespace Android.Widget
                 case (int)DialogButtonType.Positive:
                     if (mTimeSetListener != null)
                     {
-                        // Turns the step index back into minutes: index 2 with an interval of 15
-                        // reports 30.
-                        mTimeSetListener.OnTimeSet(TimePicker, TimePicker.Hour, MinutesInterval == 0 ? TimePicker.Minute : TimePicker.Minute * MinutesInterval);
+                        mTimeSetListener.OnTimeSet(TimePicker, TimePicker.Hour, FromPickerMinute(TimePicker.Minute));
                     }
 
                     break;
@@ -148,14 +136,18 @@ namespace Android.Widget
         }
 
         /// <summary>
-        /// Turns real minutes into the picker's value: a step index when an interval is set.
+        /// An interval of 0 means plain minutes; otherwise the minute is turned into a step index.
         /// </summary>
         int ToPickerMinute(int minute) => MinutesInterval == 0 ? minute : minute / MinutesInterval;
 
+        /// <summary>
+        /// Turns the step index back into minutes: index 2 with an interval of 15 gives 30.
+        /// </summary>
+        int FromPickerMinute(int value) => MinutesInterval == 0 ? value : value * MinutesInterval;
+
         void TimePicker_TimeChanged(object sender, TimePicker.TimeChangedEventArgs e)
         {
-            // The picker's step index is turned back into minutes, as OnClick does.
-            var minute = MinutesInterval == 0 ? e.Minute : e.Minute * MinutesInterval;
+            var minute = FromPickerMinute(e.Minute);
             _currentHour = e.HourOfDay;
             _currentMinute = minute;
 

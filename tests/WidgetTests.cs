@@ -90,10 +90,13 @@ public class WidgetTests
             Assert.Equal(100 - 24, tabs.ScrollX);
             tabs.ScrollToTab(0, 0);
             Assert.Equal(0, tabs.ScrollX);
-            // Given another pager, the strip no longer follows the first one past its own two tabs.
+            // Given another pager, the indicator moves to its page 0 and no longer follows the first one.
             tabs.SetViewPager(new ViewPager(Application.Context) { Adapter = new Pages("D", "E") });
             pager.CurrentItem = 2;
-            strip.Draw(new Canvas(Bitmap.CreateBitmap(300, 40, Bitmap.Config.Argb8888)));
+            strip.GetChildAt(0).Layout(0, 0, 100, 40);
+            var bitmap = Bitmap.CreateBitmap(300, 40, Bitmap.Config.Argb8888);
+            strip.Draw(new Canvas(bitmap));
+            Assert.Equal(unchecked((int)0xFF33B5E5), bitmap.GetPixel(50, 39));
         });
     }
 

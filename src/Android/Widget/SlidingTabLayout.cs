@@ -75,8 +75,9 @@ public class SlidingTabLayout : HorizontalScrollView
 		_tabViewTextViewId = textViewId;
 	}
 	/// <summary>
-	/// Replaces the tabs with one per page of the pager. One listener follows the pager: it leaves
-	/// the previous pager before it joins the new one.
+	/// Replaces the tabs with one per page of the pager and moves the indicator to the pager's
+	/// current page. One listener follows the pager: it leaves the previous pager before it joins
+	/// the new one.
 	/// </summary>
 	public void SetViewPager(ViewPager viewPager)
 	{
@@ -87,6 +88,7 @@ public class SlidingTabLayout : HorizontalScrollView
 		{
 			viewPager.AddOnPageChangeListener(_internalViewPagerListener ??= new InternalViewPagerListener(this));
 			PopulateTabStrip();
+			_tabStrip.OnViewPagerPageChanged(viewPager.CurrentItem, 0f);
 		}
 	}
 	public void SetTabText(int position, string text)

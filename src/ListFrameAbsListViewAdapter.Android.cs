@@ -159,7 +159,8 @@ namespace SolmeTix
 
         public override long GetItemId(int position)
         {
-            return position;
+            // The node's id, which stays with its item across refreshes, as HasStableIds promises.
+            return GetItemNode(position).Id;
         }
 
         /// <summary>
@@ -258,8 +259,8 @@ namespace SolmeTix
 
         /// <summary>
         /// Table header, table footer and virtual footer views are never cached, so neither the
-        /// sweep nor Refresh unbinds them. ItemPositionStyle and CellType are set only when a view
-        /// is first cached; Position and Node are updated on every call.
+        /// sweep nor Refresh unbinds them. CellType is set only when a view is first cached;
+        /// Position, Node and ItemPositionStyle are updated on every call.
         /// </summary>
         private void CacheCell(View cell, int position)
         {
@@ -283,6 +284,7 @@ namespace SolmeTix
             }
             cachedCell.Position = position;
             cachedCell.Node = itemNode;
+            cachedCell.ItemPositionStyle = GetItemPositionStyle(itemNode);
         }
 
         /// <summary>
@@ -617,8 +619,9 @@ namespace SolmeTix
                         };
                     }
                     // Set on reused nodes too, because an item's index in the frame can shift
-                    // between refreshes.
+                    // between refreshes, and its section when its category changes.
                     itemNode.SourceIndex = section.ItemIndexes[j];
+                    itemNode.Section = section;
                     newItemNodes.Add(itemNode);
                     // Add "real index - virtual index" to the list
                     realToVirtualIndexesMap[section.ItemIndexes[j]] = newItemNodes.Count - 1;

@@ -274,6 +274,7 @@ namespace SolmeTix
 			}
 			cachedCell.Position = position;
 			cachedCell.Node = _itemNodes[position];
+			cachedCell.ItemPositionStyle = GetItemPositionStyle(cachedCell.Node);
 		}
 
 
@@ -336,8 +337,9 @@ namespace SolmeTix
 				Category = section.Category
 			};
 
-			_adapter.BindCellView(args);
+			// The row is bound first, so that rebinding it does not undo what the adapter did.
 			FrameBinder.Bind(cell, i.Item);
+			_adapter.BindCellView(args);
 
 		}
 
@@ -533,9 +535,10 @@ namespace SolmeTix
 							Id = list.GetItemId(item)
 						};
 
-					// The source index is reassigned every time because items can move between
-					// refreshes.
+					// The source index and section are reassigned every time because items can move
+					// between refreshes, and between sections when their category changes.
 					itemNode.SourceIndex = section.ItemIndexes[itemInSectionIndex];
+					itemNode.Section = section;
 
 					listNodes.Add(itemNode);
 					realizeMap[section.ItemIndexes[itemInSectionIndex]] = listNodes.Count - 1;

@@ -355,7 +355,7 @@ namespace SolmeTix
                     var item = frame.GetItemAtIndex(section.ItemIndexes[indexInSection]);
 
                     // Items are matched to the previous pass by reference, so a reused node keeps
-                    // its Id and Style. Only SourceIndex is reassigned below.
+                    // its Id and Style. SourceIndex and Section are reassigned below.
                     var node = initialItems.FirstOrDefault(x => x.Item == item);
                     if (node == null)
                     {
@@ -369,6 +369,7 @@ namespace SolmeTix
                         };
                     }
                     node.SourceIndex = section.ItemIndexes[indexInSection];
+                    node.Section = section;
                     items.Add(node);
                     // Records where each source index lands in the flat list, for example header
                     // at 0 and items 4 and 7 at 1 and 2.

@@ -190,6 +190,11 @@ public class ListFrameWithLinearLayoutViewBinder: BindingController<LinearLayout
                 GetAndBindCell(e.NewItems[i], i + e.NewStartingIndex, count);
             }
         }
+        // The cells beside a change can move between First, Middle, Last and Single.
+        for (int i = 0; i < _bindedCells.Count; i++)
+        {
+            _adapter.BindCellView(new() { Category = "", Cell = _bindedCells[i].View, Item = Frame.GetItemAtIndex(i), PositionInSection = ResolvePosition(i, count) });
+        }
     }
 
     private ItemPositionEnum ResolvePosition(int position, int count)

@@ -230,8 +230,9 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
     }
 
     /// <summary>
-    /// Returns the keys of CheckedItemPositions as frame indexes. The array is empty when the view
-    /// keeps no check state.
+    /// Returns the checked keys of CheckedItemPositions as frame indexes; a row the user unchecked
+    /// stays there with false and is left out. The array is empty when the view keeps no check
+    /// state.
     /// </summary>
     private int[] ConvertCheckedPositions()
         => View.CheckedItemPositions is null ? _emptyArray : new int[View.CheckedItemPositions.Size()]
@@ -242,7 +243,13 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
                     var adapter = _adapter;
                     for (int i = 0; i < positions.Length; i++)
                     {
-                        var realPosition = View.CheckedItemPositions.KeyAt(i); 
+                        if (!View.CheckedItemPositions.ValueAt(i))
+                        {
+                            positions[i] = -1;
+                            continue;
+                        }
+
+                        var realPosition = View.CheckedItemPositions.KeyAt(i);
                         if (adapter is not null)
                         {
                             realPosition = adapter.ConvertVirtualToRealIndex(realPosition);
@@ -252,6 +259,7 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
                     }
                 }
             })
+            .Where(position => position >= 0)
             .ToArray();
 
     #endregion
@@ -274,19 +282,22 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
         var virtualIndex = adapter.ConvertRealToVirtualIndex(index);
         if (animated)
         {
+            // The offset is where the row's top ends, from the view's top; rows are taken to be
+            // as tall as the first one on screen.
+            var rowHeight = View.GetChildAt(0)?.Height ?? 0;
             switch (position)
             {
                 case ScrollPosition.Top:
                     View.SmoothScrollToPosition(virtualIndex);
                     break;
                 case ScrollPosition.AtTop:
-                    View.SmoothScrollToPositionFromTop(virtualIndex, View.MeasuredHeight);
+                    View.SmoothScrollToPositionFromTop(virtualIndex, 0);
                     break;
                 case ScrollPosition.CenteredVertically:
-                    View.SmoothScrollToPosition(virtualIndex, View.MeasuredHeight/2);
+                    View.SmoothScrollToPositionFromTop(virtualIndex, (View.MeasuredHeight - rowHeight) / 2);
                     break;
                 case ScrollPosition.Bottom:
-                    View.SmoothScrollToPositionFromTop(virtualIndex, 0);
+                    View.SmoothScrollToPositionFromTop(virtualIndex, View.MeasuredHeight - rowHeight);
                     break;
                 default:
                     View.SmoothScrollToPosition(virtualIndex);
@@ -311,19 +322,22 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
 
         if (animated)
         {
+            // The offset is where the row's top ends, from the view's top; rows are taken to be
+            // as tall as the first one on screen.
+            var rowHeight = View.GetChildAt(0)?.Height ?? 0;
             switch (position)
             {
                 case ScrollPosition.Top:
                     View.SmoothScrollToPosition(index);
                     break;
                 case ScrollPosition.AtTop:
-                    View.SmoothScrollToPositionFromTop(index, View.MeasuredHeight);
+                    View.SmoothScrollToPositionFromTop(index, 0);
                     break;
                 case ScrollPosition.CenteredVertically:
-                    View.SmoothScrollToPosition(index, View.MeasuredHeight/2);
+                    View.SmoothScrollToPositionFromTop(index, (View.MeasuredHeight - rowHeight) / 2);
                     break;
                 case ScrollPosition.Bottom:
-                    View.SmoothScrollToPositionFromTop(index, 0);
+                    View.SmoothScrollToPositionFromTop(index, View.MeasuredHeight - rowHeight);
                     break;
                 default:
                     View.SmoothScrollToPosition(index);

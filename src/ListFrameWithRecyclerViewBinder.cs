@@ -262,25 +262,33 @@ namespace SolmeTix
             var visibleMin = llm.FindFirstVisibleItemPosition();
             var visibleMax = llm.FindLastVisibleItemPosition();
 
+            // Before the rows are laid out both positions are NoPosition, and nothing is visible.
+            if (visibleMin == RecyclerView.NoPosition)
+            {
+                return new object[0];
+            }
+
             // Both ends are inclusive: first 3, last 6 gives Range(3, 4), adapter positions 3 to
             // 6, each mapped back to a data index; header and footer rows map to -1 and give no item.
             return Enumerable.Range(visibleMin, visibleMax - visibleMin + 1).Select(adapter.ConvertVirtualToRealIndex).Where(x => x >= 0).Select(x => source.ElementAt(x)).ToArray();
         }
 
+        // The list scrolls its content, not itself, so its ScrollY stays 0; the offset is the
+        // content's.
         void IScrollManager.ScrollToOffsetAnimated(int offset, float duration)
         {
-            View.SmoothScrollBy(0, offset - View.ScrollY);
+            View.SmoothScrollBy(0, offset - View.ComputeVerticalScrollOffset());
         }
 
         float IScrollManager.ScrollOffset
         {
             get
             {
-                return View.ScrollY;
+                return View.ComputeVerticalScrollOffset();
             }
             set
             {
-                View.ScrollY = (int)value;
+                View.ScrollBy(0, (int)value - View.ComputeVerticalScrollOffset());
             }
         }
 

@@ -147,6 +147,35 @@ public class ListViewTests
             Assert.True(list.IsItemChecked(5));
             list.PerformItemClick(list.GetChildAt(1), 1, 1);
             Assert.Equal(new[] { 0, 2 }, seen);
+            // A row the user unchecks leaves the selection.
+            list.PerformItemClick(list.GetChildAt(1), 1, 1);
+            Assert.Equal(new[] { 2 }, seen);
+        });
+    }
+
+    [Fact]
+    public void AnItemWhoseCategoryChangesIsBoundInItsNewSection()
+    {
+        MainLoop.Run(() =>
+        {
+            var categories = new Dictionary<string, string> { ["p"] = "A", ["q"] = "A", ["r"] = "B" };
+            ListFrame<string> NewFrame() => new ListFrame<string>(new[] { "p", "q", "r" }) { CategorySelector = x => categories[x] }
+                .WithAdapter(setup => setup.CreateCellViewFunc = _ => new Lists.Cell());
+            var frame = NewFrame();
+            var bound = new ListView(_activity);
+            bound.BindFrame(frame);
+            // The section adapter an app can set on a list view itself.
+            var own = new ListView(_activity);
+            var adapter = new ListFrameDataSourceAdapter(NewFrame(), own);
+            own.Adapter = adapter;
+
+            categories["q"] = "B";
+            frame.DataSource = frame.DataSource.ToArray();
+            adapter.Refresh();
+            adapter.NotifyDataSetChanged();
+            var rows = new[] { "A", "p:Single", "A", "B", "q:First", "r:Last", "B" };
+            Assert.Equal(rows, Lists.Rows(bound));
+            Assert.Equal(rows, Lists.Rows(own));
         });
     }
 

@@ -55,6 +55,35 @@ public class RecyclerViewTests
             Assert.Equal(new object[] { "a1", "a2", "b1" }, scroll.GetVisibleItems());
             view.Layout(0, 0, 100, 300);
             Assert.Equal(0f, scroll.MaxScrollOffset);
+            // The list scrolls its content, not itself.
+            scroll.ScrollToOffsetAnimated(40, 0.2f);
+            scroll.ScrollToOffsetAnimated(100, 0.2f);
+            Assert.Equal(100f, scroll.ScrollOffset);
+            scroll.ScrollOffset = 30;
+            Assert.Equal(30f, scroll.ScrollOffset);
+
+            // Rows not laid out yet: nothing is visible.
+            var items = new List<string>();
+            var late = new ListFrame<string>(items);
+            NewRecycler().BindFrame(late);
+            items.Add("x");
+            Assert.Empty(late.As<IScrollManager>().GetVisibleItems());
+        });
+    }
+
+    [Fact]
+    public void AnItemWhoseCategoryChangesIsBoundInItsNewSection()
+    {
+        MainLoop.Run(() =>
+        {
+            var categories = new Dictionary<string, string> { ["p"] = "A", ["q"] = "A", ["r"] = "B" };
+            var frame = new ListFrame<string>(new[] { "p", "q", "r" }) { CategorySelector = x => categories[x] }
+                .WithAdapter(setup => setup.CreateCellViewFunc = _ => new Lists.Cell());
+            var view = NewRecycler();
+            view.BindFrame(frame);
+            categories["q"] = "B";
+            frame.DataSource = frame.DataSource.ToArray();
+            Assert.Equal(new[] { "A", "p:Single", "A", "B", "q:First", "r:Last", "B" }, Lists.Rows(view));
         });
     }
 

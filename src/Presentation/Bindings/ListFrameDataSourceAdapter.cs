@@ -288,6 +288,7 @@ namespace SolmeTix.Presentation.Bindings
 
             cachedCell.Position = position;
             cachedCell.Node = _itemNodes[position];
+            cachedCell.ItemPositionStyle = GetItemPositionStyle(cachedCell.Node);
         }
 
         private View CreateCell(int position)
@@ -566,8 +567,8 @@ namespace SolmeTix.Presentation.Bindings
                 for (int j = 0; j < section.ItemIndexes.Count; j++)
                 {
                     var item = frame.GetItemAtIndex(section.ItemIndexes[j]);
-                    // Matched by reference. A node found again gets its SourceIndex updated but
-                    // keeps its old Section object.
+                    // Matched by reference. A node found again gets its SourceIndex and Section
+                    // updated, as its category may have changed.
                     var itemNode = oldNodes.FirstOrDefault(x => x.Item == item);
                     if (itemNode == null)
                     {
@@ -580,6 +581,7 @@ namespace SolmeTix.Presentation.Bindings
                         };
                     }
                     itemNode.SourceIndex = section.ItemIndexes[j];
+                    itemNode.Section = section;
                     items.Add(itemNode);
 
                     // Maps the frame index to the row position just added.

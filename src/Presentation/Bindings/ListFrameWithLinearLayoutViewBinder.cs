@@ -32,6 +32,8 @@ namespace SolmeTix.Presentation.Bindings
 
         private void OnDataSourceChanged()
         {
+            // Cleared first, so the header and footer added below stay.
+            ClearAllCells();
             var header = _adapter.CreateTableHeaderView();
             // An existing header is kept; a newly created one is used only when none is held.
             _header = _header ?? header;
@@ -61,7 +63,6 @@ namespace SolmeTix.Presentation.Bindings
                 _lastDataSource = collectionChanged;
             }
 
-            ClearAllCells();
             var index = 0;
             // The source is enumerated twice, once to count for position styling and once to build
             // cells.
@@ -94,10 +95,11 @@ namespace SolmeTix.Presentation.Bindings
 
         private void GetAndBindCell(object item, int i, int count)
         {
-            var type = Frame.GetItemType(item);
+            // A null type is the default cell, as a dictionary key cannot be null.
+            var type = Frame.GetItemType(item) ?? "default_cell";
             var cellInfo = GetOrCreateCell(type);
             cellInfo.View.BindFrame(item);
-            _bindedCells.Add(cellInfo);
+            _bindedCells.Insert(i, cellInfo);
             _adapter.BindCellView(new CellBindingArgs
             {
                 Category = "",
@@ -136,18 +138,23 @@ namespace SolmeTix.Presentation.Bindings
 
         /// <summary>
         /// Removals are applied before insertions. Removing always at OldStartingIndex works
-        /// because each removal shifts the following cells down.
+        /// because each removal shifts the following cells down. A Reset (such as Clear) carries
+        /// no items, so the cells are rebuilt as for a new source.
         /// </summary>
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                OnDataSourceChanged();
+                return;
+            }
+
             var totalCount = Frame.DataSource.Cast<object>().Count();
 
             if (e.OldItems != null)
             {
                 for (int i = 0; i < e.OldItems.Count; i++)
                 {
-                    // Positions of neighbouring cells are not rebound, so Start, Middle and End
-                    // styling can go stale after a change.
                     CleanUpCell(_bindedCells[e.OldStartingIndex], e.OldStartingIndex);
                 }
             }
@@ -158,6 +165,12 @@ namespace SolmeTix.Presentation.Bindings
                 {
                     GetAndBindCell(e.NewItems[i], i + e.NewStartingIndex, totalCount);
                 }
+            }
+
+            // The cells beside a change can move between Start, Middle, End and Single.
+            for (int i = 0; i < _bindedCells.Count; i++)
+            {
+                _adapter.BindCellView(new CellBindingArgs { Category = "", Cell = _bindedCells[i].View, Item = Frame.GetItemAtIndex(i), PositionInSection = ResolvePosition(i, totalCount) });
             }
         }
 
@@ -182,6 +195,11 @@ namespace SolmeTix.Presentation.Bindings
         protected override void Unbind()
         {
             ClearAllCells();
+            if (_lastDataSource != null)
+            {
+                _lastDataSource.CollectionChanged -= OnCollectionChanged;
+                _lastDataSource = null;
+            }
             base.Unbind();
         }
 

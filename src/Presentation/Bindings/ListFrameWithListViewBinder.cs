@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using Android.Widget;
 using SolmeTix.Presentation.Managers;
 
@@ -213,8 +214,8 @@ namespace SolmeTix.Presentation.Bindings
 		}
 
 		/// <summary>
-		/// Returns model indexes of the checked rows; empty when the view has no checked-position
-		/// map.
+		/// Returns model indexes of the checked rows, leaving out rows the user unchecked, which the
+		/// map keeps with false; empty when the view has no checked-position map.
 		/// </summary>
 		private int[] ConvertCheckedPositions()
 		{
@@ -226,6 +227,12 @@ namespace SolmeTix.Presentation.Bindings
 
 				for (int x = 0; x < positions.Length; x++)
 				{
+					if (!View.CheckedItemPositions.ValueAt(x))
+					{
+						positions[x] = -1;
+						continue;
+					}
+
 					var checkedPosition = View.CheckedItemPositions.KeyAt(x);
 
 					if (adapter != null)
@@ -237,7 +244,7 @@ namespace SolmeTix.Presentation.Bindings
 				}
 			}
 
-			return positions;
+			return positions.Where(position => position >= 0).ToArray();
 		}
 
 		protected override bool CanBind

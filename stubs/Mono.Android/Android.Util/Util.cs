@@ -100,5 +100,7 @@ namespace Android.Util
         public int Size() => _values.Count;
 
         public int KeyAt(int index) => _values.Keys[index];
+
+        public bool ValueAt(int index) => _values.Values[index];
     }
 }

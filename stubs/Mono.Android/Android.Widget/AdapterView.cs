@@ -233,7 +233,8 @@ namespace Android.Widget
             }
         }
 
-        /// <summary>The checked positions (unchecked ones are absent); null when ChoiceMode is None.</summary>
+        /// <summary>The check states by position; null when ChoiceMode is None. As on Android, a
+        /// position unchecked in multiple choice stays with the value false.</summary>
         public SparseBooleanArray CheckedItemPositions => _checkStates;
 
         public bool IsItemChecked(int position) => _checkStates != null && _checkStates.Get(position);
@@ -244,8 +245,8 @@ namespace Android.Widget
                 return;
             if (_choiceMode == ChoiceMode.Single && value)
                 _checkStates.Clear();
-            if (value)
-                _checkStates.Put(position, true);
+            if (value || _choiceMode == ChoiceMode.Multiple)
+                _checkStates.Put(position, value);
             else
                 _checkStates.Delete(position);
         }

@@ -1,8 +1,9 @@
 // Stand-in for the Android platform (AndroidX.RecyclerView): a recycler view lays out every item of
 // its adapter (everything is "on screen") once it has both an adapter and a layout manager, and again
 // on NotifyDataSetChanged. View holders are created per view type and reused: on each layout every
-// holder is recycled (OnViewRecycled), then holders are taken by view type and rebound. The content
-// always fits the view, so the scroll range equals the view's size.
+// holder is recycled (OnViewRecycled), then holders are taken by view type and rebound. Scrolling
+// moves the content offset, not the view's ScrollY; the scroll range is the view's size, or more once
+// the content is scrolled past it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +22,7 @@ namespace AndroidX.RecyclerView.Widget
         readonly List<ViewHolder> _pool = new();
         Adapter _adapter;
         LayoutManager _layoutManager;
+        int _scrollOffset;
 
         public RecyclerView(Context context) : base(context)
         {
@@ -65,15 +67,14 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
-        public void SmoothScrollBy(int dx, int dy)
-        {
-            ScrollX += dx;
-            ScrollY += dy;
-        }
+        /// <summary>Scrolls the content; as on Android, the view's own ScrollY stays 0.</summary>
+        public void ScrollBy(int x, int y) => _scrollOffset = Math.Max(0, _scrollOffset + y);
+
+        public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
 
         public int ComputeVerticalScrollRange() => Math.Max(Height, ComputeVerticalScrollOffset() + ComputeVerticalScrollExtent());
 
-        public int ComputeVerticalScrollOffset() => Math.Max(0, ScrollY);
+        public int ComputeVerticalScrollOffset() => _scrollOffset;
 
         public int ComputeVerticalScrollExtent() => Height;
 

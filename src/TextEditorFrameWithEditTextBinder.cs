@@ -178,8 +178,8 @@ namespace SolmeTix
                 filters = filters.Where(x => !(x is InputFilterLengthFilter)).ToArray();
             }
 
-            // MaxLength 0 removes the limit after the old filter is dropped.
-            if (Frame.MaxLength != 0)
+            // A MaxLength of 0 or less removes the limit after the old filter is dropped.
+            if (Frame.MaxLength > 0)
             {
                 filters = filters.AppendItem(new InputFilterLengthFilter(Frame.MaxLength)).ToArray();
             }
@@ -236,7 +236,7 @@ namespace SolmeTix
                 selectionStart = Math.Min(selectionStart, text.Length);
                 selectionEnd = Math.Min(selectionEnd, text.Length);
 
-                if (View.SelectionStart != selectionStart || View.SelectionStart != selectionEnd)
+                if (View.SelectionStart != selectionStart || View.SelectionEnd != selectionEnd)
                 {
                     View.SetSelection(selectionStart, selectionEnd);
                 }

@@ -6,15 +6,14 @@ namespace SolmeTix
     {
         protected override void Bind()
         {
-            // Listens for DisplayText but sets the title from Text, so the title follows Text
-            // whenever DisplayText is reported as changed.
+            // The title shows DisplayText, which a frame reports as changed when its Text changes.
             SubscribeOnPropertyChanged(Frame, nameof(Frame.DisplayText), OnTextChanged);
             OnTextChanged();
         }
 
         private void OnTextChanged()
         {
-            View.SetTitle(Frame.Text);
+            View.SetTitle(Frame.DisplayText);
         }
     }
 }

@@ -77,8 +77,7 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
         {
             var uri = new Uri(url);
             // Reads the page markup back into Frame.Content once loading finishes. The script
-            // result is a JSON-encoded string, so the Content value is quoted and escaped rather
-            // than raw HTML.
+            // result is a JSON-encoded string, which is decoded to the raw HTML.
             view.EvaluateJavascript(
                 "(function() { return ('<html>'+document.getElementsByTagName('html')[0].innerHTML+'</html>'); })();",
                 new ValueCallback<Java.Lang.String>(value =>
@@ -86,7 +85,7 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
                     // Blocked for the same reason as in OnPageStarted: setting Content would
                     // otherwise reload the view with the markup.
                     _binder._propertyChangedBlocked = true;
-                    _binder.Frame.Content = value?.ToString();
+                    _binder.Frame.Content = value == null ? null : System.Text.Json.JsonSerializer.Deserialize<string>(value.ToString());
                     _binder._propertyChangedBlocked = false;
                     _binder.Frame.PageLoadingFinished(uri);
                 }));
@@ -139,6 +138,8 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
                 .SetPositiveButton("Continue", continueAction);
 
             var dialog = builder.Create();
+            // Back or a tap outside the dialog answers as Go back.
+            dialog.CancelEvent += (sender, args) => cancelAction(sender, null);
             dialog.Show();
         }
 

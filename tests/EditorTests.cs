@@ -44,6 +44,11 @@ public class EditorTests
             Assert.Equal(ImeAction.Done, view.ImeOptions);
             view.Append("by the way");
             Assert.Equal("Bobby the way", frame.Text);
+            // A negative maximum removes the limit, as 0 does.
+            frame.MaxLength = 20;
+            frame.MaxLength = -1;
+            view.Append(", friend");
+            Assert.Equal("Bobby the way, friend", frame.Text);
         });
     }
 

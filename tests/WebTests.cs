@@ -100,6 +100,15 @@ public class WebTests
             dialog = (AndroidX.AppCompat.App.AlertDialog)Dialog.Showing.Last();
             dialog.GetButton((int)DialogButtonType.Negative).PerformClick();
             Assert.False(refused.Proceeded);
+
+            // Backing out of the dialog answers as Go back; the next error asks again.
+            var other = new SslError(SslError.SslUntrusted, new SslCertificate(null), "https://c.example");
+            var dismissed = new SslErrorHandler();
+            client.OnReceivedSslError(view, dismissed, other);
+            Dialog.Showing.Last().Cancel();
+            Assert.False(dismissed.Proceeded);
+            client.OnReceivedSslError(view, new SslErrorHandler(), other);
+            Assert.Equal(open + 1, Dialog.Showing.Count);
         });
     }
 

@@ -267,7 +267,7 @@ namespace SolmeTix.Services
             {
                 // The temporary listener is disposed after its first fix so it does not keep
                 // asking for updates.
-                LocationChanged -= locationChanged;
+                listener.LocationChanged -= locationChanged;
                 Location result = listener.Location;
                 ((IDisposable)listener).Dispose();
                 tcs.TrySetResult(result);

@@ -30,6 +30,10 @@ namespace SolmeTix.Presentation.Bindings
 
         private void OnTextChanged()
         {
+            // Text the user just typed is already shown; writing it again would move the cursor.
+            if (View.Text == Frame.Text)
+                return;
+
             // Guard must wrap the assignment: setting View.Text raises TextChanged synchronously.
             _blockFrameUpdate = true;
             View.Text = Frame.Text;

@@ -17,6 +17,13 @@ namespace SolmeTix
             UpdateViewState();
         }
 
+        protected override void Unbind()
+        {
+            // Clicks on the item no longer run the frame's command.
+            View.SetOnMenuItemClickListener(null);
+            base.Unbind();
+        }
+
         private void OnStateChanged()
         {
             // State changes may arrive off the UI thread, so the menu item update is marshalled.

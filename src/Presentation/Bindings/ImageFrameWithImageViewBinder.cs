@@ -20,7 +20,7 @@ namespace SolmeTix.Presentation.Bindings
 		
 		private void OnFramePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
 		{
-			if (args.PropertyName == "Url") UpdateUrl();
+			if (args.PropertyName == nameof(Frame.Uri)) UpdateUrl();
 		}
 		
 		private void UpdateUrl()

@@ -246,9 +246,9 @@ namespace SolmeTix.Presentation.Bindings
                 !string.IsNullOrEmpty(Frame.Text))
             {
                 var text = View.Text ?? string.Empty;
-                // Both ends are clamped to the new length, collapsing the selection to the old
-                // end; e.g. end 12 on text of length 5 puts the cursor at 5.
-                start = Math.Min(end, text.Length);
+                // Both ends are clamped to the new length; e.g. end 12 on text of length 5 puts
+                // the end at 5.
+                start = Math.Min(start, text.Length);
                 end = Math.Min(end, text.Length);
                 View.SetSelection(start, end);
             }

@@ -27,8 +27,8 @@ namespace SolmeTix.Presentation.Bindings
         {
             switch (args.PropertyName)
             {
-                // Only a change named "Url" triggers reload.
-                case "Url":
+                // Only a change of Uri triggers reload.
+                case nameof(Frame.Uri):
                     UpdateUrl();
                     break;
             }

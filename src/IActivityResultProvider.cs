@@ -10,6 +10,6 @@ namespace SolmeTix
     {
         event Action<int, Android.App.Result, Android.Content.Intent> ActivityResult;
 
-        void StartActivityForResult(Android.Content.Intent intent, int v);
+        void StartActivityForResult(Android.Content.Intent intent, int requestCode);
     }
 }

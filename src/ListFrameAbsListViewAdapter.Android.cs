@@ -410,31 +410,31 @@ namespace SolmeTix
         /// </summary>
         public override int GetItemViewType(int position)
         {
-            var item = GetItemNode(position);
+            var itemNode = GetItemNode(position);
             String cellStyle;
-            if (item.NodeType == ItemNodeType.TableHeader)
+            if (itemNode.NodeType == ItemNodeType.TableHeader)
             {
                 cellStyle = "_table_header";
             }
-            else if(item.NodeType == ItemNodeType.TableFooter)
+            else if(itemNode.NodeType == ItemNodeType.TableFooter)
             {
                 cellStyle = "_table_footer";
             }
-            else if(item.NodeType == ItemNodeType.VirtualFooter)
+            else if(itemNode.NodeType == ItemNodeType.VirtualFooter)
             {
                 cellStyle = "_virtual_footer";
             }
-            else if(item.NodeType == ItemNodeType.Header)
+            else if(itemNode.NodeType == ItemNodeType.Header)
             {
-                cellStyle = "_section_header_{0}".FormatWith(item.Section.Category ?? "NULL");
+                cellStyle = "_section_header_{0}".FormatWith(itemNode.Section.Category ?? "NULL");
             }
-            else if(item.NodeType == ItemNodeType.Footer)
+            else if(itemNode.NodeType == ItemNodeType.Footer)
             {
-                cellStyle = "_section_footer_{0}".FormatWith(item.Section.Category ?? "NULL");
+                cellStyle = "_section_footer_{0}".FormatWith(itemNode.Section.Category ?? "NULL");
             }
             else
             {
-                cellStyle = _frame.GetItemType(item.Item) ?? "default_cell";
+                cellStyle = _frame.GetItemType(itemNode.Item) ?? "default_cell";
             }
             var cellStyleIndex = _cellStyles.IndexOf(cellStyle);
             if (cellStyleIndex >= 0)
@@ -479,12 +479,12 @@ namespace SolmeTix
             {
                 return false;
             }
-            var listFrame = itemNode.Item as IFrame;
-            if (listFrame == null)
+            var frame = itemNode.Item as IFrame;
+            if (frame == null)
             {
                 return true;
             }
-            return listFrame.IsEnabled(FrameState.Main);
+            return frame.IsEnabled(FrameState.Main);
         }
 
         public override bool AreAllItemsEnabled()

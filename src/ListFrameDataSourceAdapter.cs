@@ -280,17 +280,17 @@ namespace SolmeTix
 
 		private View CreateCell(int position)
 		{
-			var i = _itemNodes[position];
+			var itemNode = _itemNodes[position];
 			var type = _cellStyles[GetItemViewType(position)];
 
 			// The table-level views are created once and reused for every request; a missing view
 			// becomes a hidden empty view, or a spinner for the loading footer.
-			if (i.NodeType == ItemNodeType.TableHeader) return _tableHeaderView ?? (_tableHeaderView = _adapter.CreateTableHeaderView() ?? CreateEmptyView());
-			if (i.NodeType == ItemNodeType.TableFooter) return _tableFooterView ?? (_tableFooterView = _adapter.CreateTableFooterView() ?? CreateEmptyView());
-			if (i.NodeType == ItemNodeType.VirtualFooter) return _tableVirtualFooterView ?? (_tableVirtualFooterView = _adapter.CreateVirtualFooterView() ?? CreateDeafultVirtualFooterView());
+			if (itemNode.NodeType == ItemNodeType.TableHeader) return _tableHeaderView ?? (_tableHeaderView = _adapter.CreateTableHeaderView() ?? CreateEmptyView());
+			if (itemNode.NodeType == ItemNodeType.TableFooter) return _tableFooterView ?? (_tableFooterView = _adapter.CreateTableFooterView() ?? CreateEmptyView());
+			if (itemNode.NodeType == ItemNodeType.VirtualFooter) return _tableVirtualFooterView ?? (_tableVirtualFooterView = _adapter.CreateVirtualFooterView() ?? CreateDeafultVirtualFooterView());
 
-			if (i.NodeType == ItemNodeType.Header) return _adapter.CreateSectionHeaderView(i.Section.Category) ?? CreateEmptyView();
-			if (i.NodeType == ItemNodeType.Footer) return _adapter.CreateSectionFooterView(i.Section.Category) ?? CreateEmptyView();
+			if (itemNode.NodeType == ItemNodeType.Header) return _adapter.CreateSectionHeaderView(itemNode.Section.Category) ?? CreateEmptyView();
+			if (itemNode.NodeType == ItemNodeType.Footer) return _adapter.CreateSectionFooterView(itemNode.Section.Category) ?? CreateEmptyView();
 
 			return _adapter.CreateCellView(type) ?? CreateEmptyView();
 		}
@@ -307,38 +307,38 @@ namespace SolmeTix
 
 		private void BindCell(int position, View cell)
 		{
-			var i = _itemNodes[position];
-			if (i.NodeType == ItemNodeType.TableHeader || i.NodeType == ItemNodeType.TableFooter || i.NodeType == ItemNodeType.VirtualFooter)
+			var itemNode = _itemNodes[position];
+			if (itemNode.NodeType == ItemNodeType.TableHeader || itemNode.NodeType == ItemNodeType.TableFooter || itemNode.NodeType == ItemNodeType.VirtualFooter)
 				return;
 
-			if (i.NodeType == ItemNodeType.Header)
+			if (itemNode.NodeType == ItemNodeType.Header)
 			{
-				_adapter.BindSectionHeaderView(cell, i.Section.Category);
+				_adapter.BindSectionHeaderView(cell, itemNode.Section.Category);
 				// Headers and footers are bound to their category string only once, so rebinding a
 				// recycled header keeps the existing binding.
 				if (!FrameBinder.IsViewBinded(cell))
-					FrameBinder.Bind(cell, i.Section.Category);
+					FrameBinder.Bind(cell, itemNode.Section.Category);
 				return;
 			}
-			if (i.NodeType == ItemNodeType.Footer)
+			if (itemNode.NodeType == ItemNodeType.Footer)
 			{
-				_adapter.BindSectionFooterView(cell, i.Section.Category);
+				_adapter.BindSectionFooterView(cell, itemNode.Section.Category);
 				if (!FrameBinder.IsViewBinded(cell))
-					FrameBinder.Bind(cell, i.Section.Category);
+					FrameBinder.Bind(cell, itemNode.Section.Category);
 				return;
 			}
 
-			var section = i.Section;
+			var section = itemNode.Section;
 			var args = new CellBindingArgs
 			{
-				Item = i.Item,
+				Item = itemNode.Item,
 				Cell = cell,
-				PositionInSection = GetItemPositionStyle(i),
+				PositionInSection = GetItemPositionStyle(itemNode),
 				Category = section.Category
 			};
 
 			// The row is bound first, so that rebinding it does not undo what the adapter did.
-			FrameBinder.Bind(cell, i.Item);
+			FrameBinder.Bind(cell, itemNode.Item);
 			_adapter.BindCellView(args);
 
 		}
@@ -362,24 +362,24 @@ namespace SolmeTix
 
 		public override int GetItemViewType(int position)
 		{
-			var style = _itemNodes[position];
+			var itemNode = _itemNodes[position];
 
-			string iplm;
+			string cellStyle;
 
 
-			if (style.NodeType == ItemNodeType.TableHeader) iplm = "_table_header";
-			else if (style.NodeType == ItemNodeType.TableFooter) iplm = "_table_footer";
-			else if (style.NodeType == ItemNodeType.VirtualFooter) iplm = "_virtual_footer";
-			else if (style.NodeType == ItemNodeType.Header) iplm = "_section_header_{0}".FormatWith(style.Section.Category ?? "NULL");
-			else if (style.NodeType == ItemNodeType.Footer) iplm = "_section_footer_{0}".FormatWith(style.Section.Category ?? "NULL");
-			else iplm = _frame.GetItemType(style.Item) ?? "default_cell";
+			if (itemNode.NodeType == ItemNodeType.TableHeader) cellStyle = "_table_header";
+			else if (itemNode.NodeType == ItemNodeType.TableFooter) cellStyle = "_table_footer";
+			else if (itemNode.NodeType == ItemNodeType.VirtualFooter) cellStyle = "_virtual_footer";
+			else if (itemNode.NodeType == ItemNodeType.Header) cellStyle = "_section_header_{0}".FormatWith(itemNode.Section.Category ?? "NULL");
+			else if (itemNode.NodeType == ItemNodeType.Footer) cellStyle = "_section_footer_{0}".FormatWith(itemNode.Section.Category ?? "NULL");
+			else cellStyle = _frame.GetItemType(itemNode.Item) ?? "default_cell";
 
 
 			// View types are indexes into a list that grows the first time each style key appears,
 			// so every key keeps a fixed index.
-			var index = _cellStyles.IndexOf(iplm);
+			var index = _cellStyles.IndexOf(cellStyle);
 			if (index >= 0) return index;
-			_cellStyles.Add(iplm);
+			_cellStyles.Add(cellStyle);
 			return _cellStyles.Count - 1;
 
 		}
@@ -473,8 +473,8 @@ namespace SolmeTix
 			var listNodes = _itemNodes;
 			if (listNodes == null)
 				return;
-			var list = _frame;
-			if (list == null) return;
+			var frame = _frame;
+			if (frame == null) return;
 
 			var allNodes = new List<ItemNode>(listNodes);
 			listNodes.Clear();
@@ -515,13 +515,13 @@ namespace SolmeTix
 					listNodes.Add(headerItem);
 				}
 
-				var realizeMap = _realToVirtualIndexesMap;
-				if (realizeMap == null) return;
+				var realToVirtualIndexesMap = _realToVirtualIndexesMap;
+				if (realToVirtualIndexesMap == null) return;
 
 				for (var itemInSectionIndex = 0; itemInSectionIndex < section.ItemIndexes.Count; itemInSectionIndex++)
 				{
 					var itemIndex = section.ItemIndexes[itemInSectionIndex];
-					var item = list.GetItemAtIndex(itemIndex);
+					var item = frame.GetItemAtIndex(itemIndex);
 					// Reusing the old node keeps its id and lets cached cells be matched after a
 					// refresh; the item is matched by reference.
 					var itemNode = allNodes.FirstOrDefault(x => x.Item == item);
@@ -532,7 +532,7 @@ namespace SolmeTix
 							Style = "default",
 							NodeType = ItemNodeType.Item,
 							Section = section,
-							Id = list.GetItemId(item)
+							Id = frame.GetItemId(item)
 						};
 
 					// The source index and section are reassigned every time because items can move
@@ -541,7 +541,7 @@ namespace SolmeTix
 					itemNode.Section = section;
 
 					listNodes.Add(itemNode);
-					realizeMap[section.ItemIndexes[itemInSectionIndex]] = listNodes.Count - 1;
+					realToVirtualIndexesMap[section.ItemIndexes[itemInSectionIndex]] = listNodes.Count - 1;
 				}
 
 				if (section.Category != null)
@@ -559,7 +559,7 @@ namespace SolmeTix
 				}
 			}
 
-			var virtualScrollable = list.AsVirtuallyScrollable();
+			var virtualScrollable = frame.AsVirtuallyScrollable();
 			// The table footer and the loading footer exclude each other; paging shows the loading
 			// footer instead.
 			if (virtualScrollable == null || !virtualScrollable.Enabled)
@@ -620,27 +620,27 @@ namespace SolmeTix
 
 			for (var i = 0; i < _cellsMap.Count; i++)
 			{
-				var c = cellsMap.ElementAtOrDefault(i);
-				if (c == null) continue;
+				var cachedCell = cellsMap.ElementAtOrDefault(i);
+				if (cachedCell == null) continue;
 
-				var node = c.Node;
+				var node = cachedCell.Node;
 				if (node == null) continue;
 				// A cached cell whose node is gone, or whose position in its section changed
 				// shape, is unbound so it is rebound with the right style.
 				var index = nodes.IndexOf(node);
 				if (index < 0)
 				{
-					cellsMap.Remove(c);
-					c.Cell?.UnbindFrameAndChildren();
+					cellsMap.Remove(cachedCell);
+					cachedCell.Cell?.UnbindFrameAndChildren();
 					i--;
 				}
 				else
 				{
-					c.Position = index;
-					if (GetItemPositionStyle(node) != c.ItemPositionStyle)
+					cachedCell.Position = index;
+					if (GetItemPositionStyle(node) != cachedCell.ItemPositionStyle)
 					{
-						cellsMap.Remove(c);
-						c.Cell?.UnbindFrameAndChildren();
+						cellsMap.Remove(cachedCell);
+						cachedCell.Cell?.UnbindFrameAndChildren();
 						i--;
 					}
 				}

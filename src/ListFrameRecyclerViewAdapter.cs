@@ -53,7 +53,7 @@ namespace SolmeTix
         private List<ItemNode> _itemNodes;
         private Dictionary<int, int> _realToVirtualIndexesMap;
         private IListFrame _frame;
-        private HashSet<string> _cellTypesIntMap;
+        private HashSet<string> _registeredCellStyles;
         private Dictionary<int, Func<View>> _cellFactories;
         private IListFrameToListViewAdapter _adapter;
         private List<Section> _sections;
@@ -88,7 +88,7 @@ namespace SolmeTix
 
             _sections = new List<Section>();
             _itemNodes = new List<ItemNode>();
-            _cellTypesIntMap = new HashSet<string>();
+            _registeredCellStyles = new HashSet<string>();
             _cellFactories = new Dictionary<int, Func<View>>();
             _realToVirtualIndexesMap = new Dictionary<int, int>();
 
@@ -253,7 +253,7 @@ namespace SolmeTix
             // A view type is the hash of this style string, and its factory is registered the
             // first time the style is seen. OnCreateViewHolder relies on RecyclerView asking for
             // the view type before it creates a holder of that type.
-            if (_cellTypesIntMap.Add(style))
+            if (_registeredCellStyles.Add(style))
             {
                 switch (itemNode.NodeType)
                 {
@@ -290,7 +290,7 @@ namespace SolmeTix
             if (_disposed) return;
             var sections = _sections;
             if (sections is null) return;
-            var set = new Dictionary<string, Section>();
+            var sectionsMap = new Dictionary<string, Section>();
             var initialListOfSections = new List<Section>(sections);
             for (var i = 0; i < sections.Count; i++)
                 sections[i].ItemIndexes.Clear();
@@ -302,13 +302,13 @@ namespace SolmeTix
             {
                 var itemCategory = frame.GetItemCategory(frame.GetItemAtIndex(index));
 
-                if (set.GetOrDefault(itemCategory ?? "NULL") is not { } section)
+                if (sectionsMap.GetOrDefault(itemCategory ?? "NULL") is not { } section)
                 {
                     // Reusing the earlier Section for the same category keeps the header and
                     // footer nodes that point to it valid.
                     section = initialListOfSections.FirstOrDefault(x => x.Category == itemCategory) ?? new Section { Category = itemCategory };
                     sections.Add(section);
-                    set[itemCategory ?? "NULL"] = section;
+                    sectionsMap[itemCategory ?? "NULL"] = section;
                 }
 
                 // Indexes are added in ascending source order, and sections are kept in the order

@@ -28,13 +28,13 @@ namespace SolmeTix
         /// <summary>
         /// Used only when BindSectionHeaderViewAction is null.
         /// </summary>
-        [Obsolete("Use BindHeaderViewAction")]
+        [Obsolete("Use BindSectionHeaderViewAction")]
         public Action<View, String> BindHeaderViewAction;
 
         /// <summary>
         /// Used only when BindSectionFooterViewAction is null.
         /// </summary>
-        [Obsolete("Use BindFooterViewAction")]
+        [Obsolete("Use BindSectionFooterViewAction")]
         public Action<View, String> BindFooterViewAction;
 
 

@@ -146,22 +146,22 @@ public class ListFrameWithLinearLayoutViewBinder: BindingController<LinearLayout
             return cached;
         }
 
-        var v = _adapter.CreateCellView(type);
+        var cellView = _adapter.CreateCellView(type);
         if (View.Orientation == Orientation.Horizontal)
         {
-            v.LayoutParameters = new LinearLayout.LayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.MatchParent);
+            cellView.LayoutParameters = new LinearLayout.LayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.MatchParent);
         }
         else
         {
-            v.LayoutParameters = new LinearLayout.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.WrapContent);
+            cellView.LayoutParameters = new LinearLayout.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.WrapContent);
         }
         // Keeps the layout's instance-state saving away from cell views that get reused for other
         // items.
-        v.SaveEnabled = false;
+        cellView.SaveEnabled = false;
         return new()
         {
             Type = type,
-            View = v
+            View = cellView
         };
     }
 

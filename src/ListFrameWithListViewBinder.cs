@@ -427,9 +427,9 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
 
     private void Frame_ExtentionsChanged()
     {
-        if (Frame.AsVirtuallyScrollable() is { } virtualScrolled)
+        if (Frame.AsVirtuallyScrollable() is { } virtualScrollable)
         {
-            SubscribeOnPropertyChanged(virtualScrolled, nameof(VirtuallyScrollableFrame.Enabled), OnVirtualScrollEnablingChanged);
+            SubscribeOnPropertyChanged(virtualScrollable, nameof(VirtuallyScrollableFrame.Enabled), OnVirtualScrollEnablingChanged);
             // Called right away so the current Enabled value applies without waiting for a change.
             OnVirtualScrollEnablingChanged();
         }

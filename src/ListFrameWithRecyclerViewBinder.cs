@@ -299,13 +299,13 @@ namespace SolmeTix
 
         private void Frame_ExtentionsChanged()
         {
-            var vsf = Frame.AsVirtuallyScrollable();
+            var virtualScrollable = Frame.AsVirtuallyScrollable();
 
-            if (vsf != null)
+            if (virtualScrollable != null)
             {
                 // Reacts to the Enabled property of the virtually scrollable extension when the
                 // frame has one.
-                SubscribeOnPropertyChanged(vsf, nameof(VirtuallyScrollableFrame.Enabled), OnVirtualScrollEnablingChanged);
+                SubscribeOnPropertyChanged(virtualScrollable, nameof(VirtuallyScrollableFrame.Enabled), OnVirtualScrollEnablingChanged);
                 // Applies the current Enabled value at once, so paging added after binding shows.
                 OnVirtualScrollEnablingChanged();
             }

@@ -9,12 +9,12 @@ namespace SolmeTix
         public override IManualControlledVisibility Instance { get { return this; } }
         void IManualControlledVisibility.ApplyVisualState(object view, bool visible)
         {
-            var v = view as Android.Views.View;
+            var widget = view as Android.Views.View;
             // Anything that is not an Android View is dropped silently, so the handler only ever
             // receives views.
-            if (v == null) { return; }
+            if (widget == null) { return; }
             // ApplyVisualState must be assigned before a View arrives here.
-            ApplyVisualState(v, visible);
+            ApplyVisualState(widget, visible);
         }
     }
 }

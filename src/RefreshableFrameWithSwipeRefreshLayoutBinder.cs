@@ -14,7 +14,7 @@ namespace SolmeTix
             View.Enabled = true;
         }
 
-        private void FrameOnRefreshed(RefreshResultEnum obj)
+        private void FrameOnRefreshed(RefreshResultEnum result)
         {
             View.Refreshing = false;
         }

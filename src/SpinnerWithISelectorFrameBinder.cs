@@ -19,13 +19,13 @@ namespace SolmeTix
             UpdateItems();
             // Subscribed last, so the initial SetSelection calls above do not write back into the
             // frame.
-            View.ItemSelected += UpdateSelectedItem;
+            View.ItemSelected += OnViewItemSelected;
         }
 
         protected override void Unbind()
         {
             base.Unbind();
-            View.ItemSelected -= UpdateSelectedItem;
+            View.ItemSelected -= OnViewItemSelected;
             Frame.PropertyChanged -= OnFramePropertyChanged;
         }
 
@@ -51,7 +51,7 @@ namespace SolmeTix
             View.SetSelection(Frame.SelectedItemIndex);
         }
 
-        private void UpdateSelectedItem(object sender, AdapterView.ItemSelectedEventArgs e)
+        private void OnViewItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             // Skips echoes of selections the frame itself caused, which prevents a write-back
             // loop.

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 
-using IAndroidContext = Android.Content.Context;
-using IAndroidSslCertificate = Android.Net.Http.SslCertificate;
-using IAndroidSslError = Android.Net.Http.SslError;
+using AndroidContext = Android.Content.Context;
+using AndroidSslCertificate = Android.Net.Http.SslCertificate;
+using AndroidSslError = Android.Net.Http.SslError;
 
 namespace SolmeTix
 {
@@ -28,12 +28,12 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
         /// Certificates the user accepted with Continue; later errors for the same certificate
         /// proceed without a dialog. Created lazily on the first error, together with inProgress.
         /// </summary>
-        private HashSet<IAndroidSslCertificate>? sslContinue;
+        private HashSet<AndroidSslCertificate>? sslContinue;
         /// <summary>
         /// Handlers for errors that arrive while a dialog for the same certificate is still open,
         /// keyed by certificate, so a single answer resolves all of them.
         /// </summary>
-        private Dictionary<IAndroidSslCertificate, List<SslErrorHandler>>? inProgress;
+        private Dictionary<AndroidSslCertificate, List<SslErrorHandler>>? inProgress;
 
         public Client(WebFrameWithWebViewBinder binder)
         {
@@ -95,13 +95,13 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
         /// Errors for a certificate that is already pending are queued, accepted ones proceed at
         /// once, and only the first error for a new certificate shows a dialog.
         /// </summary>
-        public override void OnReceivedSslError(WebView? view, SslErrorHandler? handler, IAndroidSslError? error)
+        public override void OnReceivedSslError(WebView? view, SslErrorHandler? handler, AndroidSslError? error)
         {
             if(sslContinue == null)
             {
                 var comparer = new SslCertificateEqualityComparer();
-                sslContinue = new HashSet<IAndroidSslCertificate>(comparer);
-                inProgress = new Dictionary<IAndroidSslCertificate, List<SslErrorHandler>>(comparer);
+                sslContinue = new HashSet<AndroidSslCertificate>(comparer);
+                inProgress = new Dictionary<AndroidSslCertificate, List<SslErrorHandler>>(comparer);
             }
             if(inProgress.TryGetValue(error.Certificate, out var inProgressCertificateHandlers))
             {
@@ -147,7 +147,7 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
         /// Answers every queued handler for the certificate and forgets the entry, so a later error
         /// for it is treated as new unless it was accepted.
         /// </summary>
-        private void UpdateInProgressHandlers(IAndroidSslCertificate certificate, Action<SslErrorHandler> update)
+        private void UpdateInProgressHandlers(AndroidSslCertificate certificate, Action<SslErrorHandler> update)
         {
             if (!inProgress.TryGetValue(certificate, out var handlers))
                 return;
@@ -163,9 +163,9 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
         /// Compares certificates by their encoded bytes, because WebView can report the same
         /// certificate through different objects.
         /// </summary>
-        private class SslCertificateEqualityComparer : IEqualityComparer<IAndroidSslCertificate>
+        private class SslCertificateEqualityComparer : IEqualityComparer<AndroidSslCertificate>
         {
-            public bool Equals(IAndroidSslCertificate x, IAndroidSslCertificate y)
+            public bool Equals(AndroidSslCertificate x, AndroidSslCertificate y)
             {
                 if (ReferenceEquals(x, y))
                     return true;
@@ -180,7 +180,7 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
                 return xEncoded.AsSpan().SequenceEqual(yEncoded);
             }
 
-            public int GetHashCode(IAndroidSslCertificate obj)
+            public int GetHashCode(AndroidSslCertificate obj)
             {
                 var encoded = GetEncoded(obj);
                 if (encoded == null)
@@ -190,7 +190,7 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
                 return hash.ToHashCode();
             }
 
-            private static byte[]? GetEncoded(IAndroidSslCertificate certificate)
+            private static byte[]? GetEncoded(AndroidSslCertificate certificate)
             {
                 // The X509Certificate property needs API level 29; below that null is returned.
                 if (!OperatingSystem.IsAndroidVersionAtLeast(29))

@@ -11,6 +11,6 @@ namespace SolmeTix.Presentation
 	{
 		event Action<int, Result, Intent> ActivityResult;
 
-		void StartActivityForResult(Intent intent, int v);
+		void StartActivityForResult(Intent intent, int requestCode);
 	}
 }

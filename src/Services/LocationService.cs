@@ -297,10 +297,10 @@ namespace SolmeTix.Services
         {
             // NotAvailable means no providers besides the passive one; Unauthorized means some
             // exist but none is enabled.
-            var oldState = ConvertAuthorizationStatus(manager);
-            if (_state != oldState)
+            var newState = ConvertAuthorizationStatus(manager);
+            if (_state != newState)
             {
-                _state = oldState;
+                _state = newState;
                 if (StateChanged != null)
                     StateChanged();
             }

@@ -39,20 +39,20 @@ namespace System
         /// </summary>
         public static T FindViewByType<T>(this Android.Views.View self) where T : class
         {
-            var selfType = self as T;
+            var match = self as T;
 
-            if (selfType != null)
-                return selfType;
+            if (match != null)
+                return match;
 
             var selfAsGroup = self as Android.Views.ViewGroup;
             if (selfAsGroup == null)
-                return selfType;
+                return match;
 
             for (int i = 0; i < selfAsGroup.ChildCount; i++)
-                if ((selfType = selfAsGroup.GetChildAt(i).FindViewByType<T>()) != null)
-                    return selfType;
+                if ((match = selfAsGroup.GetChildAt(i).FindViewByType<T>()) != null)
+                    return match;
 
-            return selfType;
+            return match;
         }
 
         public static AndroidX.Fragment.App.Fragment GetTopFragment(this AndroidX.AppCompat.App.AppCompatActivity activity)

@@ -221,9 +221,9 @@ namespace Android.Widget
                     TimePicker picker = (TimePicker)FindField(JavaClass.FromType(typeof(TimePickerDialog)), JavaClass.FromType(typeof(TimePicker)), "mTimePicker").Get(this);
 
                     JavaClass delegateClass = JavaClass.ForName("android.widget.TimePicker$TimePickerDelegate");
-                    Field @delegate = FindField(JavaClass.FromType(typeof(TimePicker)), delegateClass, "mDelegate");
+                    Field delegateField = FindField(JavaClass.FromType(typeof(TimePicker)), delegateClass, "mDelegate");
 
-                    Java.Lang.Object o = @delegate.Get(picker);
+                    Java.Lang.Object pickerDelegate = delegateField.Get(picker);
 
 
                     JavaClass spinnerDelegateClass;
@@ -239,9 +239,9 @@ namespace Android.Widget
                         spinnerDelegateClass = JavaClass.ForName("android.widget.TimePickerClockDelegate");
                     }
 
-                    if (o.Class != spinnerDelegateClass)
+                    if (pickerDelegate.Class != spinnerDelegateClass)
                     {
-                        @delegate.Set(picker, null);
+                        delegateField.Set(picker, null);
                         picker.RemoveAllViews();
 
                         // Takes the last declared constructor, which must accept (picker, context,
@@ -249,8 +249,8 @@ namespace Android.Widget
                         Java.Lang.Reflect.Constructor spinnerDelegateConstructor = spinnerDelegateClass.GetConstructors().Last();
                         spinnerDelegateConstructor.Accessible = true;
 
-                        o = spinnerDelegateConstructor.NewInstance(picker, context, null, global::Android.Resource.Attribute.TimePickerStyle, 0);
-                        @delegate.Set(picker, o);
+                        pickerDelegate = spinnerDelegateConstructor.NewInstance(picker, context, null, global::Android.Resource.Attribute.TimePickerStyle, 0);
+                        delegateField.Set(picker, pickerDelegate);
 
                         // reset spinner time
                         picker.SetIs24HourView((Java.Lang.Boolean)is24HourView);

@@ -32,10 +32,10 @@ namespace SolmeTix
         /// </summary>
         protected CancellationToken RecreateToken()
         {
-            var oldToken = _cancellationTokenSource;
+            var oldTokenSource = _cancellationTokenSource;
 
-            if (oldToken != null)
-                oldToken.Cancel();
+            if (oldTokenSource != null)
+                oldTokenSource.Cancel();
 
             _cancellationTokenSource = new CancellationTokenSource();
 

@@ -12,7 +12,7 @@ namespace SolmeTix
 
         protected override void Bind()
         {
-            SubscribeOnPropertyChanged(Frame, nameof(IListFrame.State), OnStateChanged);
+            SubscribeOnPropertyChanged(Frame, nameof(Frame.State), OnStateChanged);
             View.SetOnMenuItemClickListener(_listener = new Listener(View, Frame));
             UpdateViewState();
         }

@@ -423,9 +423,9 @@ namespace SolmeTix.Presentation.Bindings
             else
                 type = _frame.GetItemType(itemNode.Item) ?? "default_cell";
 
-            var t = _cellStyles.IndexOf(type);
-            if (t >= 0)
-                return t;
+            var styleIndex = _cellStyles.IndexOf(type);
+            if (styleIndex >= 0)
+                return styleIndex;
 
             _cellStyles.Add(type);
             return _cellStyles.Count - 1;
@@ -486,22 +486,22 @@ namespace SolmeTix.Presentation.Bindings
             for (int i = 0; i < frame.ItemsCount; i++)
             {
                 var itemCategory = frame.GetItemCategory(frame.GetItemAtIndex(i));
-                var category = sectionsMap.GetOrDefault(itemCategory ?? "NULL");
-                if (category == null)
+                var section = sectionsMap.GetOrDefault(itemCategory ?? "NULL");
+                if (section == null)
                 {
                     // Reuses the old Section object so nodes matched by reference in CollectItems
                     // keep their section identity across refreshes.
-                    category = oldSections.FirstOrDefault(x => x.Category == itemCategory);
-                    if (category == null)
+                    section = oldSections.FirstOrDefault(x => x.Category == itemCategory);
+                    if (section == null)
                     {
-                        category = new Section { Category = itemCategory};
+                        section = new Section { Category = itemCategory};
                     }
                     
-                    sections.Add(category);
-                    sectionsMap[itemCategory ?? "NULL"] = category;
+                    sections.Add(section);
+                    sectionsMap[itemCategory ?? "NULL"] = section;
                 }
 
-                category.ItemIndexes.Add(i);
+                section.ItemIndexes.Add(i);
             }
         }
 
@@ -675,10 +675,10 @@ namespace SolmeTix.Presentation.Bindings
                         {
                             itemsMap.Remove(cachedCell);
                             i--;
-                            var cell1 = cachedCell.Cell;
-                            if (cell1 == null)
+                            var cell = cachedCell.Cell;
+                            if (cell == null)
                                 continue;
-                            cell1.UnbindFrameAndChildren();
+                            cell.UnbindFrameAndChildren();
                         }
                         else
                         {

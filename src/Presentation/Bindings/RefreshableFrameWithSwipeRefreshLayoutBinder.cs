@@ -17,7 +17,7 @@ namespace SolmeTix.Presentation.Bindings
             View.Enabled = true;
         }
 
-        private void FrameOnRefreshed(RefreshResultEnum obj)
+        private void FrameOnRefreshed(RefreshResultEnum result)
         {
             View.Refreshing = false;
         }

@@ -38,15 +38,15 @@ namespace SolmeTix.Presentation.Bindings
 
             // Let the container of the view take focus in touch mode so that
             // the editor does not show as active without having the focus.
-            var jsonContainerView = View.RootView as ViewGroup;
+            var rootView = View.RootView as ViewGroup;
             // Only a root holding exactly one child is treated as the container; any other layout
             // is left unchanged.
-            if (jsonContainerView == null ||
-                jsonContainerView.ChildCount > 1)
+            if (rootView == null ||
+                rootView.ChildCount > 1)
             {
                 return;
             }
-            var compositeView = jsonContainerView.GetChildAt(0) as ViewGroup;
+            var compositeView = rootView.GetChildAt(0) as ViewGroup;
             if (compositeView == null)
             {
                 return;

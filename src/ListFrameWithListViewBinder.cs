@@ -370,7 +370,7 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
         return virtualIndex >= first && virtualIndex <= last;
     }
 
-    bool IScrollManager.IsScrolledToEnd() => View.LastVisiblePosition == ((IEnumerable)Frame.DataSource).Cast<object>().Count();
+    bool IScrollManager.IsScrolledToEnd() => View.LastVisiblePosition == Frame.DataSource.Cast<object>().Count();
 
     bool IScrollManager.IsScrolledToStart() => View.FirstVisiblePosition == 0;
 
@@ -381,7 +381,7 @@ public class ListFrameWithListViewBinder : BindingController<AbsListView, IListF
             return Array.Empty<object>();
         }
 
-        var castedSource = ((IEnumerable)Frame.DataSource).Cast<object>().ToArray();
+        var castedSource = Frame.DataSource.Cast<object>().ToArray();
         if (!castedSource.Any())
         {
             return Array.Empty<object>();

@@ -62,7 +62,7 @@ namespace SolmeTix
         /// Derives from Java.Lang.Object so it can be handed to the Android seek bar as a Java
         /// listener.
         /// </summary>
-        private class SeekBarChangedListener : Java.Lang.Object, SeekBar.IOnSeekBarChangeListener, IJavaObject, IDisposable, IJavaPeerable
+        private class SeekBarChangedListener : Java.Lang.Object, SeekBar.IOnSeekBarChangeListener
         {
             private readonly IProgressBarFrame _frame;
 

@@ -49,7 +49,7 @@ namespace SolmeTix
             View.TextChanged -= OnViewTextChanged;
             View.FocusChange -= OnViewFocusChange;
             // Removes a length filter only if this binder was the one managing it.
-            if (_manageLengthFilter != null && _manageLengthFilter.Value == true)
+            if (_manageLengthFilter == true)
                 View.SetFilters(View.GetFilters().Where(x => !(x is InputFilterLengthFilter)).ToArray());
 
             base.Unbind();
@@ -159,7 +159,7 @@ namespace SolmeTix
         private void UpdateMaxLength()
         {
             if (View == null) return;
-            if (_manageLengthFilter != null && _manageLengthFilter.Value == false) return;
+            if (_manageLengthFilter == false) return;
 
             // No limit asked for and ownership undecided: leave filters untouched and decide
             // later.

@@ -37,7 +37,7 @@ namespace SolmeTix
         private void UpdateCheckedState()
         {
             // Null Checked shows as unchecked.
-            View.Checked = Frame.Checked != null ? Frame.Checked.Value : false;
+            View.Checked = Frame.Checked ?? false;
         }
 
         private void UpdateText()

@@ -51,7 +51,7 @@ namespace SolmeTix.Presentation.Bindings
 
         public ISpannable LinkifyHtml(string html, MatchOptions linkifyMask)
         {
-            var text = (ISpanned)HtmlCompat.FromHtml(html, HtmlCompat.FromHtmlModeCompact);
+            var text = HtmlCompat.FromHtml(html, HtmlCompat.FromHtmlModeCompact);
 
             // Linkify.AddLinks drops existing URLSpans, so the HTML anchors are collected first
             // and re-attached below.

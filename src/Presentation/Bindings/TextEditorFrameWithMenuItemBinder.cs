@@ -53,7 +53,7 @@ namespace SolmeTix.Presentation.Bindings
             if (e.NewText == null)
                 Frame.Text = null;
             else
-                Frame.Text = e.NewText.ToString();
+                Frame.Text = e.NewText;
         }
         void _searchView_QueryTextSubmit(object sender, SearchView.QueryTextSubmitEventArgs e)
         {

@@ -101,7 +101,7 @@ namespace SolmeTix
 		{
 			_frame = frame;
 			_listView = listView;
-			_adapter = ((IFrame)_frame).As<IListFrameToListViewAdapter>() ?? new DefaultListFrameToListViewAdapter();
+			_adapter = _frame.As<IListFrameToListViewAdapter>() ?? new DefaultListFrameToListViewAdapter();
 
 			var adapter = _adapter;
 
@@ -223,8 +223,7 @@ namespace SolmeTix
 				// anything else is unbound.
 				for (var j = 0; j < list.ChildCount; j++)
 				{
-					var c = list.GetChildAt(j);
-					if (c == cell)
+					if (list.GetChildAt(j) == cell)
 					{
 						stillVisible = true;
 						break;

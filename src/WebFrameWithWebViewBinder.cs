@@ -44,7 +44,6 @@ public class WebFrameWithWebViewBinder : BindingController<WebView, SolmeTix.IWe
         public override bool ShouldOverrideUrlLoading(WebView? view, string? url)
         {
             string? scheme = Android.Net.Uri.Parse(url)?.Scheme;
-            string? domain = Android.Net.Uri.Parse(url)?.Host;
             bool load = false;
 
             if (url != null && (scheme == "http"))

@@ -19,8 +19,7 @@ namespace SolmeTix
 
 			CookieManager.Instance.SetAcceptCookie(true);
 			CookieManager.Instance.SetAcceptThirdPartyCookies(View, true);
-			var dataToDisplay = Frame.Text;
-			View.LoadDataWithBaseURL ("", dataToDisplay, "text/html", "UTF-8", null);
+			View.LoadDataWithBaseURL ("", Frame.Text, "text/html", "UTF-8", null);
 		}
     }
 }

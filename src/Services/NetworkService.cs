@@ -51,7 +51,7 @@ namespace SolmeTix.Services
 
             _receiver = new NetworkStatusBroadcastReceiver();
             _receiver.ConnectionStatusChanged += OnNetworkStatusChanged;
-            Android.App.Application.Context.RegisterReceiver(_receiver, new IntentFilter("android.net.conn.CONNECTIVITY_CHANGE"));
+            Android.App.Application.Context.RegisterReceiver(_receiver, new IntentFilter(ConnectivityManager.ConnectivityAction));
         }
 
         void StopMonitor()

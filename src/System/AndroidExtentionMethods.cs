@@ -9,16 +9,12 @@ namespace System
             // Milliseconds since 1970-01-01 is the value Java.Util.Date takes. The DateTime Kind
             // is not looked at, so a local time is converted as if it were UTC. The long cast
             // drops fractions of a millisecond.
-            return new Java.Util.Date(((long)(initialDate - new DateTime(1970, 1, 1)).TotalMilliseconds));
+            return new Java.Util.Date(((long)(initialDate - DateTime.UnixEpoch).TotalMilliseconds));
         }
 
-        /// <summary>
-        /// The cast assumes every IByteArrayImageFrame is also an IFrame, because only IFrame
-        /// exposes ExtendBy.
-        /// </summary>
         public static void WithPresenter(this SolmeTix.IByteArrayImageFrame frame, SolmeTix.Presenters.IImagePresenter presenter)
         {
-            ((SolmeTix.IFrame)frame).ExtendBy(presenter);
+            frame.ExtendBy(presenter);
         }
 
         /// <summary>

@@ -41,10 +41,7 @@ namespace SolmeTix
                 return;
             }
 
-            var maxHeight = View.MaxHeight;
-            var maxWidth = View.MaxWidth;
-
-            data.DecodeSampledBitmapAsync(maxWidth, maxHeight)
+            data.DecodeSampledBitmapAsync(View.MaxWidth, View.MaxHeight)
                 .ContinueWith(task => RunOnUIThread(() =>
                 {
                     var view = View;
